@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Data asset holding the localized name of a location.
+/// </summary>
+public class LocationAsset : ScriptableObject {
+
+	public SoLocalizationText locationName;
+	
+}
