@@ -46,10 +46,10 @@ public class CM_PlayerController : MonoBehaviour {
             fpsPlayer.gameObject.SetActive(false);
             return;
         }
-        if(GameController.state == GameController.GameState.Ingame && !GameController.isPaused) {
+        if(GameController.state == GameController.States.Playing && !GameController.isPaused) {
             // Entering a car: only with empty hands, on foot and in game, when the interact button
             // is released.
-            if(!CustomFpsController.isHoldingSomething && currentCar == null && cInput.GetButtonUp("Interact") && !GameController.isPaused && GameController.state == GameController.GameState.Ingame) {
+            if(!CustomFpsController.isHoldingSomething && currentCar == null && cInput.GetButtonUp("Interact") && !GameController.isPaused && GameController.state == GameController.States.Playing) {
                 Screen.lockCursor = true;
 
                 RaycastHit hit;
@@ -127,7 +127,7 @@ public class CM_PlayerController : MonoBehaviour {
             fpsPlayer.GetComponent<vp_SimpleCrosshair>().enabled = true;
         }
         // Outside gameplay the player is frozen again each frame, whatever the pause flag says.
-        if(GameController.state != GameController.GameState.Ingame) {
+        if(GameController.state != GameController.States.Playing) {
             fpsPlayer.SetState("Freeze", true, false, false);
             if(fpCamera != null) {
                 fpCamera.SetState("Freeze", true, false, false);

@@ -145,9 +145,9 @@ public class CarPhysics : MonoBehaviour
         wheelStoppingParts = new List<DamageCarPart>();
         foreach (DamageCarPart damageCarPart in allDamageCarParts)
         {
-            // Every Vehicle-type part can stop the wheels; a part that is neither a wheel nor
+            // Every WheelStop-type part can stop the wheels; a part that is neither a wheel nor
             // wrench-fixable is taken as the fuel part, and the last one found wins.
-            if (damageCarPart.vehicleDamageType == DamageCarPart.VehicleDamageType.Vehicle)
+            if (damageCarPart.vehicleDamageType == DamageCarPart.VehicleDamageTypes.WheelStop)
             {
                 wheelStoppingParts.Add(damageCarPart);
                 if (!damageCarPart.isWheel && !damageCarPart.fixableByWrench)
@@ -292,7 +292,7 @@ public class CarPhysics : MonoBehaviour
 	void FixedUpdate()
 	{
 		// Outside play or while paused, the wheels are braked every physics step.
-		if(GameController.isPaused || GameController.state != GameState.Playing)
+		if(GameController.isPaused || GameController.state != GameController.States.Playing)
 		{
 			OnStopVehicle();
 			return;

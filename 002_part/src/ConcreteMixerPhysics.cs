@@ -43,7 +43,7 @@ public class ConcreteMixerPhysics : CarPhysics {
         base.VehicleLogicUpdate();
         // Runs only for the player's mixer while the game is actually playing, otherwise the arms
         // are frozen and the projected texture is hidden.
-        if (vehicleType == VehicleTypes.ConcreteMixer && isPlayerControlled && !GameController.isPaused && GameController.state == GameController.GameState.Play)
+        if (vehicleType == VehicleTypes.ConcreteMixer && isPlayerControlled && !GameController.isPaused && GameController.state == GameController.States.Playing)
         {
             projectedTextureContainer.SetActive(true);
 
@@ -146,7 +146,7 @@ public class ConcreteMixerPhysics : CarPhysics {
                     {
                         // DontRequireReceiver means nothing fails if no script handles the
                         // message.
-                        diggableLand.SendMessage("OnAddDigProgress", 1f, SendMessageOptions.DontRequireReceiver);
+                        diggableLand.SendMessage("OnAddDigProgress", 1, SendMessageOptions.DontRequireReceiver);
                         diggableLand.Drop(hit.point, 0.5f);
                     }
                 }

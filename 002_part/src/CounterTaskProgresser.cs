@@ -93,7 +93,7 @@ public class CounterTaskProgresser : MonoBehaviour {
 		
 		if(taskType == TaskType.TimeCounter){
 			// Time runs only during normal play, never during cutscenes or pause.
-			if(!CutsceneManager.cutsceneInProgress && !GameController.isPaused && GameController.state == GameState.Playing){
+			if(!CutsceneManager.cutsceneInProgress && !GameController.isPaused && GameController.state == GameController.States.Playing){
 				timeSinceStart+=Time.deltaTime;
 				// This reports once per whole minute: the first report is at 60 seconds with 1,
 				// the next at 120 seconds with 2.

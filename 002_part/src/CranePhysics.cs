@@ -100,7 +100,7 @@ public class CranePhysics : CarPhysics
         fakeCraneStrechArmJoint3.transform.localPosition = new Vector3(-rr * 1f / 4f, fakeCraneStrechArmJoint3.transform.localPosition.y, fakeCraneStrechArmJoint3.transform.localPosition.z);
 
         base.VehicleLogicUpdate();
-        if (isPlayerControlled && !GameController.isPaused && GameController.state == GameController.GameState.Play)
+        if (isPlayerControlled && !GameController.isPaused && GameController.state == GameController.States.Playing)
         {
             //raycast for camera position
             RaycastHit hit = new RaycastHit();

@@ -70,7 +70,7 @@ public class CrawlerPhysics : CarPhysics
 
 
         base.VehicleLogicUpdate();
-        if (vehicleType == VehicleTypes.Crawler && isPlayerControlled && !GameController.isPaused && GameController.state == GameController.GameState.Play)
+        if (vehicleType == VehicleTypes.Crawler && isPlayerControlled && !GameController.isPaused && GameController.state == GameController.States.Playing)
         {
             if (isMovingMode)
             {

@@ -56,7 +56,7 @@ public class ExcavatorPhysics : CarPhysics
 
 				base.VehicleLogicUpdate ();
 				//update excavator
-				if (vehicleType == CarPhysics.VehicleTypes.Excavator && isPlayerControlled && !GameController.isPaused && GameController.state == GameController.GameStates.Gameplay) {
+				if (vehicleType == CarPhysics.VehicleTypes.Excavator && isPlayerControlled && !GameController.isPaused && GameController.state == GameController.States.Playing) {
 						if (isMovingMode) {
 								HandleExcavatorMove ();
 								// While driving, the turret, arm and boom motors are zeroed every

@@ -20,7 +20,7 @@ public class ExcavatorShovelCollision : MonoBehaviour {
 			// since the last hit. A bucket resting against an object deals nothing.
 			if(Mathf.Abs(lastTargetpos - joint.spring.targetPosition) > 1.0f && col.gameObject.GetComponent<SmashKit>() != null) {
 			lastTargetpos = joint.spring.targetPosition;
-						col.gameObject.SendMessage("Damage", 9, SendMessageOptions.DontRequireReceiver);
+						col.gameObject.SendMessage("Damage", 9f, SendMessageOptions.DontRequireReceiver);
 						nextCollisionTime = Time.time + 0.3f;
 				}
 		}

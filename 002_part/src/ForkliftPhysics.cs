@@ -15,7 +15,7 @@ public class ForkliftPhysics : CarPhysics {
 		{
 				base.VehicleLogicUpdate ();
 		
-				if (vehicleType == CarPhysics.VehicleTypes.Forklift && isPlayerControlled && !GameController.isPaused && GameController.state == GameController.GameStates.Gameplay) {
+				if (vehicleType == CarPhysics.VehicleTypes.Forklift && isPlayerControlled && !GameController.isPaused && GameController.state == GameController.States.Playing) {
 						HandleRailedLift ();
 						HandleRailedLiftArm ();
 						if (outOfFuel) {

@@ -26,11 +26,11 @@ public class FrontLoaderPhysics : CarPhysics
 	public override void VehicleLogicUpdate ()
 	{
 		base.VehicleLogicUpdate ();
-		if (vehicleType == VehicleTypes.Loader) {
+		if (vehicleType == VehicleTypes.Bulldozer) {
 			if (isPlayerControlled) {
 				// Any frame outside active play falls through to StopOperations, so the front
 				// part's motor is zeroed while paused or in menus.
-				if (!GameController.isPaused && GameController.state==GameModes.Play) {
+				if (!GameController.isPaused && GameController.state==GameController.States.Playing) {
 					HandleBullDozerMoveJoint ();
 					HandleBullDozerArmJoint ();
 					HandleBullDozerShovel ();

@@ -22,7 +22,7 @@ public class MouseLook : MonoBehaviour {
 	/// </summary>
 	void Update ()
 	{
-		if (GameController.isPaused || GameController.state!=GameModes.Play) {
+		if (GameController.isPaused || GameController.state!=GameController.States.Playing) {
 			return;
 		}
 		if (axes == RotationAxes.MouseXAndY)

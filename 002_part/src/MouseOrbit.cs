@@ -71,8 +71,8 @@ public class MouseOrbit : MonoBehaviour
 	
     void LateUpdate () {
 		
-		// Camera control runs only during an unpaused race.
-		if(GameController.isPaused || GameController.state != GameState.race)
+		// Camera control runs only during unpaused play.
+		if(GameController.isPaused || GameController.state != GameController.States.Playing)
 			return;
 			
 		if(automaticParentTarget)

@@ -20,7 +20,7 @@ public class TruckPhysics:CarPhysics
 	public override void VehicleLogicUpdate ()
 	{
 		base.VehicleLogicUpdate ();
-		if (vehicleType == VehicleTypes.Truck && isPlayerControlled && !GameController.isPaused && GameController.state == GameModes.Play) {
+		if (vehicleType == VehicleTypes.Truck && isPlayerControlled && !GameController.isPaused && GameController.state == GameController.States.Playing) {
 			HandleTruckArmJoint ();
 		} else {
 			sandDropParticle.emissionRate = 0;
@@ -87,7 +87,7 @@ public class TruckPhysics:CarPhysics
 				if (Physics.Raycast (ray, out hit, 22, 1 << 9 | 1 << 17)) {
 					DiggableLandController controller = hit.collider.gameObject.GetComponent<DiggableLandController> ();
 					if (controller != null) {
-						controller.SendMessage ("OnAddDigProgress", 1f, SendMessageOptions.DontRequireReceiver);
+						controller.SendMessage ("OnAddDigProgress", 1, SendMessageOptions.DontRequireReceiver);
 						controller.Drop (hit.point, 0.5f);
 					}
 				}
