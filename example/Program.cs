@@ -6,22 +6,29 @@ using UnityEngine;
 
 public static class Program
 {
+	/// <summary>The persistent GameController as the intro scene holds it, with its loading screen and console text.</summary>
+	public static GameController CreateGameController()
+	{
+		var gameController = new GameObject("GameController");
+		gameController.SetActive(false);
+		var controller = gameController.AddComponent<GameController>();
+		controller.loadingGraphics = new GameObject("LoadingGraphics");
+		controller.loadingGraphics.transform.parent = gameController.transform;
+		controller.loadingGraphicsTexture = controller.loadingGraphics.AddComponent<GUITexture>();
+		controller.loadingText = new GameObject("LoadingText").AddComponent<GUIText>();
+		controller.loadingText.transform.parent = controller.loadingGraphics.transform;
+		controller.consoleText = new GameObject("ConsoleText").AddComponent<GUIText>();
+		controller.consoleText.transform.parent = gameController.transform;
+		gameController.SetActive(true);
+		return controller;
+	}
+
 	/// <summary>The scenes of the start: "intro" and "menu".</summary>
 	public static void RegisterScenes()
 	{
 		StandIn.Scenes["intro"] = () =>
 		{
-			var gameController = new GameObject("GameController");
-			gameController.SetActive(false);
-			var controller = gameController.AddComponent<GameController>();
-			controller.loadingGraphics = new GameObject("LoadingGraphics");
-			controller.loadingGraphics.transform.parent = gameController.transform;
-			controller.loadingGraphicsTexture = controller.loadingGraphics.AddComponent<GUITexture>();
-			controller.loadingText = new GameObject("LoadingText").AddComponent<GUIText>();
-			controller.loadingText.transform.parent = controller.loadingGraphics.transform;
-			controller.consoleText = new GameObject("ConsoleText").AddComponent<GUIText>();
-			controller.consoleText.transform.parent = gameController.transform;
-			gameController.SetActive(true);
+			CreateGameController();
 			new GameObject("Logo").AddComponent<LogoController>().nextScene = "menu";
 		};
 		StandIn.Scenes["menu"] = () => new GameObject("MainMenu").AddComponent<MainMenuController>();

@@ -59,6 +59,12 @@ public abstract class SceneTest
 		return StandIn.MarkPrefab(new GameObject(name));
 	}
 
+	/// <summary>The persistent GameController alone (key bindings, loading screen, console), without the intro's logo.</summary>
+	protected static GameController Game()
+	{
+		return Program.CreateGameController();
+	}
+
 	/// <summary>The start's "intro" scene loaded: the persistent GameController with its loading screen and key bindings.</summary>
 	protected static GameController StartGame()
 	{

@@ -75,6 +75,7 @@ namespace UnityEngine
 		/// <summary>One frame: Start, FixedUpdate, overlaps, Update, Invoke and coroutines, LateUpdate, rendering, OnGUI, destroys, level load.</summary>
 		public static void Frame(float deltaTime)
 		{
+			ProcessDestroys();
 			Time.frameCount++;
 			Time.timeValue += deltaTime; Time.realtime += deltaTime; Time.levelTime += deltaTime;
 			RunStarts();
@@ -327,6 +328,7 @@ namespace UnityEngine
 			Application.levelName = name;
 			Time.levelTime = 0;
 			builder();
+			ProcessDestroys();
 		}
 
 		// Instantiate: copies the hierarchy, its components' serialized fields, and points references inside it at the copies.
