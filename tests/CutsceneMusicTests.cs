@@ -6,41 +6,6 @@ public class CutsceneMusicTests : SceneTest
 {
 	class Receiver : MonoBehaviour { public int waves; void Wave() { waves++; } }
 
-	static T Part<T>(GameObject parent, string name) where T : Component
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go.GetComponent<T>() ?? go.AddComponent<T>();
-	}
-
-	static SoLocalizationText Text(string identifier)
-	{
-		var text = ScriptableObject.CreateInstance<SoLocalizationText>();
-		text.identifier = identifier;
-		return text;
-	}
-
-	/// <summary>A mission GUI as a scene holds it: containers, windows, the dialog and tutorial texts.</summary>
-	static GuiController Gui()
-	{
-		var root = Inactive("Gui");
-		var gui = root.AddComponent<GuiController>();
-		gui.optionsGuiPrefab = Prefab("Options");
-		gui.gameGuiContainer = Part<Transform>(root, "Game").gameObject;
-		gui.custceneGuiContainer = Part<Transform>(root, "Cutscene").gameObject;
-		gui.missionDoneContainer = Part<GuiWindow>(root, "Done").gameObject;
-		gui.pauseContainer = Part<GuiWindow>(root, "Pause").gameObject;
-		gui.failedContainer = Part<GuiWindow>(root, "Failed").gameObject;
-		gui.repairProgressBarWindow = Part<RepairProgressGuiWindow>(root, "Repair");
-		gui.blurCamera = Part<Transform>(root, "Blur").gameObject;
-		gui.dialogTextMesh = Part<TextMesh>(root, "Dialog");
-		gui.missionTutorialContainer = Part<Animation>(root, "Tutorial").gameObject;
-		gui.missionTutorialText = Part<TextMesh>(root, "TutorialText");
-		gui.walkingKeyboardLayout = Part<Transform>(root, "Walking").gameObject;
-		root.SetActive(true);
-		return gui;
-	}
-
 	static CutsceneManager Cutscene(params CutsceneManager.CutsceneElement[] elements)
 	{
 		var go = Inactive("Cutscene");

@@ -59,6 +59,51 @@ public abstract class SceneTest
 		return StandIn.MarkPrefab(new GameObject(name));
 	}
 
+	/// <summary>A child object of parent holding a T.</summary>
+	protected static T Part<T>(GameObject parent, string name) where T : Component
+	{
+		var go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
+	}
+
+	protected static SoLocalizationText Text(string identifier)
+	{
+		var text = ScriptableObject.CreateInstance<SoLocalizationText>();
+		text.identifier = identifier;
+		return text;
+	}
+
+	/// <summary>A mission GUI as a scene holds it: containers, windows, notices, dialog and tutorial texts, the keyboard hint spot.</summary>
+	protected static GuiController Gui()
+	{
+		var root = Inactive("Gui");
+		var gui = root.AddComponent<GuiController>();
+		gui.optionsGuiPrefab = Prefab("Options");
+		gui.gameGuiContainer = Part<Transform>(root, "Game").gameObject;
+		gui.custceneGuiContainer = Part<Transform>(root, "Cutscene").gameObject;
+		gui.missionDoneContainer = Part<GuiWindow>(root, "Done").gameObject;
+		gui.pauseContainer = Part<GuiWindow>(root, "Pause").gameObject;
+		gui.failedContainer = Part<GuiWindow>(root, "Failed").gameObject;
+		gui.repairProgressBarWindow = Part<RepairProgressGuiWindow>(root, "Repair");
+		gui.blurCamera = Part<Transform>(root, "Blur").gameObject;
+		gui.dialogTextMesh = Part<TextMesh>(root, "Dialog");
+		gui.missionTutorialContainer = Part<Animation>(root, "Tutorial").gameObject;
+		gui.missionTutorialText = Part<TextMesh>(root, "TutorialText");
+		gui.noticeContainer = Part<TextMesh>(root, "Notice").gameObject;
+		gui.noticeRedContainer = Part<TextMesh>(root, "RedNotice").gameObject;
+		gui.noticeContainer.AddComponent<Animation>();
+		gui.noticeRedContainer.AddComponent<Animation>();
+		gui.walkingKeyboardLayout = Part<Transform>(root, "Walking").gameObject;
+		gui.keyboardLayoutSpot = Part<Animation>(root, "KeyboardSpot").gameObject;
+		gui.slideIn = new AnimationClip { name = "slideIn" };
+		gui.slideOut = new AnimationClip { name = "slideOut" };
+		gui.keyboardLayoutSpot.animation.AddClip(gui.slideIn, "slideIn");
+		gui.keyboardLayoutSpot.animation.AddClip(gui.slideOut, "slideOut");
+		root.SetActive(true);
+		return gui;
+	}
+
 	/// <summary>The persistent GameController alone (key bindings, loading screen, console), without the intro's logo.</summary>
 	protected static GameController Game()
 	{
