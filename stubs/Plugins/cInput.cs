@@ -1,6 +1,6 @@
 // Stand-in for the cInput package (rebindable keyboard and mouse input): actions are bound to
-// UnityEngine.KeyCode names ("Mouse0".."Mouse2" are the mouse buttons), axes join two actions, and
-// every reader asks the stand-in UnityEngine.Input. Written from the game's calls only.
+// UnityEngine.KeyCode names ("Mouse0".."Mouse2" are the mouse buttons, as in Input.GetKey), axes join
+// two actions, and every reader asks the stand-in UnityEngine.Input. Written from the game's calls only.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,17 +58,17 @@ public class cInput
 
     public static bool GetButton(string action)
     {
-        return Read(action, Input.GetKey, Input.GetMouseButton);
+        return Read(action, Input.GetKey);
     }
 
     public static bool GetButtonDown(string action)
     {
-        return Read(action, Input.GetKeyDown, Input.GetMouseButtonDown);
+        return Read(action, Input.GetKeyDown);
     }
 
     public static bool GetButtonUp(string action)
     {
-        return Read(action, Input.GetKeyUp, Input.GetMouseButtonUp);
+        return Read(action, Input.GetKeyUp);
     }
 
     /// <summary>Keys are digital, so the axis is -1, 0 or 1 with no smoothing.</summary>
@@ -92,20 +92,12 @@ public class cInput
         return keyByAction.TryGetValue(action, out key) ? key : "None";
     }
 
-    static bool Read(string action, Func<KeyCode, bool> keyState, Func<int, bool> mouseButtonState)
+    static bool Read(string action, Func<KeyCode, bool> keyState)
     {
         ListenForNewKey();
         string key;
-        if (!keyByAction.TryGetValue(action, out key)) return false;
-        int mouseButton = MouseButtonOf(key);
-        if (mouseButton >= 0) return mouseButtonState(mouseButton);
         KeyCode code;
-        return Enum.TryParse(key, out code) && keyState(code);
-    }
-
-    static int MouseButtonOf(string key)
-    {
-        return key.Length == 6 && key.StartsWith("Mouse") && key[5] >= '0' && key[5] <= '2' ? key[5] - '0' : -1;
+        return keyByAction.TryGetValue(action, out key) && Enum.TryParse(key, out code) && keyState(code);
     }
 
     static void ListenForNewKey()
