@@ -92,8 +92,8 @@ namespace UnityEngine
 				if (cam.enabled)
 					foreach (var mb in Running().Where(b => b.owner == cam.owner).ToList())
 					{
-						Call(mb, "OnPreRender");
-						Call(mb, "OnRenderImage", new RenderTexture(), new RenderTexture());
+						CallWith(mb, "OnPreRender");
+						CallWith(mb, "OnRenderImage", new RenderTexture(), new RenderTexture());
 					}
 			Labels.Clear();
 			Each("OnGUI");
@@ -116,7 +116,7 @@ namespace UnityEngine
 		static void Each(string method)
 		{
 			foreach (var mb in Running().ToList())
-				if (!mb.destroyed && mb.enabledValue && mb.owner.Live) Call(mb, method);
+				if (!mb.destroyed && mb.enabledValue && mb.owner.Live) CallWith(mb, method);
 		}
 		static void RunStarts()
 		{
@@ -125,19 +125,19 @@ namespace UnityEngine
 				var fresh = components.OfType<MonoBehaviour>().Where(mb => !mb.started && mb.enabledValue && !mb.destroyed && mb.owner.Live).ToList();
 				if (fresh.Count == 0) return;
 				foreach (var mb in fresh)
-					if (!mb.started && !mb.destroyed && mb.owner.Live) { mb.started = true; Call(mb, "Start"); }
+					if (!mb.started && !mb.destroyed && mb.owner.Live) { mb.started = true; CallWith(mb, "Start"); }
 			}
 		}
 
 		// Life cycle
 		internal static void Activate(MonoBehaviour mb)
 		{
-			if (!mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }
-			if (mb.enabledValue && !mb.onEnabled && !mb.destroyed && mb.owner.Live) { mb.onEnabled = true; Call(mb, "OnEnable"); }
+			if (!mb.awoken) { mb.awoken = true; CallWith(mb, "Awake"); }
+			if (mb.enabledValue && !mb.onEnabled && !mb.destroyed && mb.owner.Live) { mb.onEnabled = true; CallWith(mb, "OnEnable"); }
 		}
 		internal static void Deactivate(MonoBehaviour mb)
 		{
-			if (mb.onEnabled) { mb.onEnabled = false; Call(mb, "OnDisable"); }
+			if (mb.onEnabled) { mb.onEnabled = false; CallWith(mb, "OnDisable"); }
 		}
 		internal static void ChangeActivity(GameObject go, bool active)
 		{
@@ -177,7 +177,7 @@ namespace UnityEngine
 			Invoke(mb, m, m.GetParameters().Length == 0 ? null : new[] { value });
 			return true;
 		}
-		static void Call(MonoBehaviour mb, string name, params object[] args)
+		static void CallWith(MonoBehaviour mb, string name, params object[] args)
 		{
 			var m = FindMethod(mb.GetType(), name, args.Length);
 			if (m != null && m.GetParameters().Length == args.Length) Invoke(mb, m, args.Length == 0 ? null : args);
@@ -223,7 +223,7 @@ namespace UnityEngine
 			foreach (var t in invokes.Where(t => t.at <= Time.time + 1e-4f).ToList())
 			{
 				invokes.Remove(t);
-				if (!t.owner.destroyed) Call(t.owner, t.method);
+				if (!t.owner.destroyed) CallWith(t.owner, t.method);
 			}
 		}
 
@@ -294,7 +294,7 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb && c.owner.Live)
 			{
 				Deactivate(mb);
-				if (mb.awoken) Call(mb, "OnDestroy");
+				if (mb.awoken) CallWith(mb, "OnDestroy");
 			}
 			c.destroyed = true;
 			c.owner.components.Remove(c);
