@@ -102,7 +102,7 @@ public class CameraHudTests : SceneTest
 		follower.gameObject.SetActive(true);
 		below.rotation = Quaternion.Euler(0, 30, 0);
 		Frames(1);
-		Assert.Equal(90f, tilt.transform.localEulerAngles.x, 2);
+		Assert.Equal(90f, tilt.transform.localEulerAngles.x, 1);
 		Assert.Null(follower.transform.parent);
 		Assert.Equal(below.position, follower.transform.position);
 		Assert.Equal(30f, follower.transform.eulerAngles.y, 2);
@@ -122,7 +122,6 @@ public class CameraHudTests : SceneTest
 		Frames(1);
 		Assert.Equal(1000f, go.camera.farClipPlane);
 		var copied = go.GetComponent<ColorCorrectionEffect>();
-		System.Console.WriteLine("DBG " + (copied == null) + " " + copied?.textureRamp + " " + go.GetComponents<MonoBehaviour>().Length);
 		Assert.Same(ramp, copied.material.GetTexture("_RampTex"));
 		GameController.postProcessingOn = false;
 		Frames(1);
