@@ -11,9 +11,9 @@ public class MapCamera : InteractiveCamera {
 		GameController.isFreeplay = false;
 		
 		Vector3 pos = GameController.GetPlayerMapPosition ();
-		// A saved position of zero x and y is treated as no saved position, keeping the scene's
+		// A saved position of zero x and z is treated as no saved position, keeping the scene's
 		// placement.
-		if (pos.x != 0 || pos.y != 0) {
+		if (pos.x != 0 || pos.z != 0) {
 			transform.position = new Vector3 (pos.x, transform.position.y, pos.z);
 		}
 	}
