@@ -27,6 +27,10 @@ public abstract class SceneTest
 		SoundHandler.toggle = true;
 		SoundHandler.toggleMusic = true;
 		cInput.ResetInputs();
+		GameController.globalIsDemoVersion = false;
+		SoLocalization.PreferredLanguage = null;
+		SoLocalization.Languages.Clear();
+		QualitySettings.SetQualityLevel(3);
 	}
 
 	/// <summary>Runs frames of dt seconds.</summary>
