@@ -65,6 +65,7 @@ public class InteractiveCamera : MonoBehaviour {
 		RaycastHit hit;
 		var gotHit=Physics.Raycast(mouseRay, out hit);
 		if(!gotHit) {
+			if(lastObject!=null && lastObject.GetComponent<InteractiveGuiObject>()!=null) lastObject.GetComponent<InteractiveGuiObject>().OnMouseExit();
 			lastObject=null;
 			somethingBelowMouse=false;
 		}
