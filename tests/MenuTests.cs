@@ -130,8 +130,8 @@ public class MenuTests : SceneTest
 	{
 		Menu();
 		Assert.True(select.activated);
-		Assert.Equal("Empty", slots[0].GetComponent<TextMesh>().text);
-		Click(slots[0]);
+		Assert.Equal("Empty", slots[1].GetComponent<TextMesh>().text);
+		Click(slots[1]);
 		Assert.True(add.activated);
 		Assert.False(select.activated);
 		Click(nameField);
@@ -150,13 +150,13 @@ public class MenuTests : SceneTest
 		Click(next);
 		Click(done);
 		Frames(5);
-		Assert.Equal("Bobby Tables", PlayerPrefs.GetString("ProfileName0"));
-		Assert.Equal(1, PlayerPrefs.GetInt("ProfileAvatar0"));
+		Assert.Equal("Bobby Tables", PlayerPrefs.GetString("ProfileName1"));
+		Assert.Equal(1, PlayerPrefs.GetInt("ProfileAvatar1"));
 		Assert.True(small.activated);
 		Assert.Equal("Bobby Tables", small.playerName.text);
 		Assert.Equal("$4500", small.playerCashText.text);
 		Assert.Same(game.avatarSprites[1], small.avatar.sprite);
-		Assert.Equal("Bobby Tables", slots[0].GetComponent<TextMesh>().text);
+		Assert.Equal("Bobby Tables", slots[1].GetComponent<TextMesh>().text);
 		Assert.True(main.activated);
 	}
 
