@@ -197,18 +197,16 @@ public class DiggableDirtBin : MonoBehaviour, IDiggable {
         {
             foreach (Transformation transformation in liveTransformations)
             {
-                // Each frame adds deltaTime / Duration of DeltaVertical, so over Duration the
-                // total is about DeltaVertical. Heights never drop below 0.
+                // Each frame adds deltaTime / Duration of DeltaVertical, the last frame only the
+                // part left, so over Duration the total is DeltaVertical. Heights never drop below 0.
+                float fraction = Mathf.Min(Time.deltaTime, transformation.Duration - transformation.TimeElapsed) / transformation.Duration;
                 transformation.TimeElapsed += Time.deltaTime;
-                float fraction = Time.deltaTime / transformation.Duration;
                 float totalTransformation = transformation.DeltaVertical * fraction;
                 foreach (int vertexIndex in transformation.RelevantVertices)
                 {
                     vertices[vertexIndex].y = Mathf.Max(0.0f, vertices[vertexIndex].y + totalTransformation);
                 }
             }
-            // Removal comes after applying, so a change also runs in the frame where its elapsed
-            // time passes Duration.
             liveTransformations.RemoveWhere(transfomation => transfomation.TimeElapsed > transfomation.Duration);
 
             float AngleOfReposeAsRadians = Mathf.Deg2Rad * AngleOfRepose;
@@ -412,9 +410,9 @@ public class DiggableDirtBin : MonoBehaviour, IDiggable {
         var effected = candidates.Select(index => vertices[index].y);
         float average = effected.Sum() / effected.Count();
         // The bottom of the digging sphere, floored at 0. The dirt is lowered from its average
-        // height down to this level.
+        // height down to this level; with no vertex in reach nothing is dug.
         float underBody = Mathf.Max(0, positionInLocalSpace.y - Mathf.Sqrt(sqrRadiusInLocalSpace));
-        float delta = average - underBody;
+        float delta = effected.Any() ? average - underBody : 0;
 
         // Cylinder volume of the removed layer. Radius 0.1 and delta 0.2 give pi * 0.01 * 0.2,
         // about 0.0063.

@@ -55,11 +55,10 @@ public class DiggableLandController : MonoBehaviour, IDiggable
     {
         foreach(var transformation in liveTransformations)
         {
-            transformation.TimeElapsed += Time.deltaTime;
             // Each frame applies the share of DeltaVertical that matches the frame's part of
-            // Duration, so the total is about DeltaVertical; the last frame can overshoot because
-            // removal comes after.
-            float progression = Time.deltaTime / transformation.Duration;
+            // Duration, the last frame only the part left, so the total is DeltaVertical.
+            float progression = Mathf.Min(Time.deltaTime, transformation.Duration - transformation.TimeElapsed) / transformation.Duration;
+            transformation.TimeElapsed += Time.deltaTime;
             float relevantDeltaVertical = transformation.DeltaVertical * progression;
             foreach(var index in transformation.RelevantVertices)
             {
@@ -170,7 +169,8 @@ public class DiggableLandController : MonoBehaviour, IDiggable
         DiggableMultiplexor.Instance.RegisterDiggable(this);
     }
 
-    void OnDisable()
+    // Stays registered while asleep (Update turns the component off), so a dig can wake it.
+    void OnDestroy()
     {
         DiggableMultiplexor.Instance.DismissDiggable(this);
     }
@@ -236,10 +236,9 @@ public class DiggableLandController : MonoBehaviour, IDiggable
             sum += vert.y;
         }
 
-        // Total height above the plane; with no vertices in range the average becomes
-        // not-a-number.
+        // Total height above the plane; with no vertices in range nothing is dug.
         float totalVerticalDeltaRequired = sum - plane * relevantIndices.Count;
-        float averageVerticalDeltaRequired = totalVerticalDeltaRequired / relevantIndices.Count;
+        float averageVerticalDeltaRequired = relevantIndices.Count > 0 ? totalVerticalDeltaRequired / relevantIndices.Count : 0;
 
         var transformation = new Transformation()
         {
