@@ -1,0 +1,177 @@
+// The player on foot and the vehicles (J23-J31): each test builds the GameController (key bindings), a plain
+// GuiController (notices), the ground and one vehicle rig, then drives it through the bound keys.
+using System;
+using UnityEngine;
+using Xunit;
+
+public class VehicleTests : SceneTest
+{
+	static GameObject Child(string name, Transform parent, float x, float y, float z, params Type[] types)
+	{
+		var go = new GameObject(name, types);
+		go.transform.parent = parent;
+		go.transform.position = new Vector3(x, y, z);
+		return go;
+	}
+
+	/// <summary>The GameController's bindings, a GuiController for notices, and ground on the given layer with its top at y 0.</summary>
+	static GameObject World(int groundLayer = 0)
+	{
+		new GameObject("GameController").AddComponent<GameController>().enabled = false;
+		var gui = Inactive("Gui").AddComponent<GuiController>();
+		gui.optionsGuiPrefab = Prefab("Options");
+		gui.gameGuiContainer = gui.noticeRedContainer = gui.noticeContainer = new GameObject("Notice", typeof(TextMesh), typeof(Animation));
+		gui.enabled = false;
+		gui.gameObject.SetActive(true);
+		var ground = Child("Ground", null, 0, -0.5f, 0, typeof(BoxCollider));
+		ground.GetComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+		ground.layer = groundLayer;
+		return ground;
+	}
+
+	static DamageCarPart Part(GameObject go, bool wheel = false, bool wrench = false)
+	{
+		var part = go.AddComponent<DamageCarPart>();
+		part.isWheel = wheel;
+		part.fixableByWrench = wrench;
+		part.fixIconPrefab = Prefab("FixIcon");
+		return part;
+	}
+
+	/// <summary>
+	/// A vehicle rig under one parent: the body (Rigidbody, 2x2x4 box at y 2) with four wheels, a fuel part, a
+	/// wrench-fixable engine part, the wheel damage part on the first back wheel, cameras, worker, speedometer,
+	/// steering wheel and exit spots left and right. setup sets the type's own fields before Awake.
+	/// </summary>
+	static T Rig<T>(CarPhysics.VehicleTypes type, bool driven = true, Action<T, Transform> setup = null) where T : CarPhysics
+	{
+		var root = new GameObject("Rig").transform;
+		var body = Inactive("Body", root);
+		body.transform.position = new Vector3(0, 2, 0);
+		body.AddComponent<Rigidbody>();
+		body.AddComponent<BoxCollider>().size = new Vector3(2, 2, 4);
+		var car = body.AddComponent<T>();
+		var t = body.transform;
+		car.vehicleType = type;
+		car.isPlayerControlled = driven;
+		car.vehicleAsset = new VehicleAsset { upgrades = new PartUpgradeAsset[0] };
+		car.engineSound = body.AddComponent<AudioSource>();
+		car.backupSound = Child("Beeper", t, 0, 2, -2, typeof(AudioSource)).GetComponent<AudioSource>();
+		car.middleSpot = Child("Middle", t, 0, 2, 0);
+		car.exitSpot = Child("Exit", t, -3, 0.5f, 0);
+		car.exitSpot2 = Child("Exit2", t, 3, 0.5f, 0);
+		car.CenterMass = Child("Centre", t, 0, 1, 0).transform;
+		car.vehicleCamera = Child("Tpp", t, 0, 5, -8, typeof(Camera)).GetComponent<Camera>();
+		car.vehicleFppCamera = Child("Fpp", t, 0, 3, 0, typeof(Camera)).GetComponent<Camera>();
+		car.worker = Child("Worker", t, 0, 2, 0, typeof(Animation));
+		car.speedometer = Child("Needle", t, 0, 3, 1);
+		car.steeringWheel = Child("SteeringWheel", t, 0, 3, 1);
+		car.WColForward = new WheelCollider[2];
+		car.WColBack = new WheelCollider[2];
+		car.wheelsF = new Transform[2];
+		car.wheelsB = new Transform[2];
+		for (int i = 0; i < 4; i++)
+		{
+			var wheel = Child("Wheel" + i, t, i % 2 == 0 ? -1 : 1, 0.5f, i < 2 ? 1.5f : -1.5f, typeof(WheelCollider));
+			(i < 2 ? car.WColForward : car.WColBack)[i % 2] = wheel.GetComponent<WheelCollider>();
+			(i < 2 ? car.wheelsF : car.wheelsB)[i % 2] = Child("Tyre", wheel.transform, 0, 0.5f, 0).transform;
+		}
+		car.WColLeft = new[] { car.WColForward[0], car.WColBack[0] };
+		car.WColRight = new[] { car.WColForward[1], car.WColBack[1] };
+		Part(car.WColBack[0].gameObject, wheel: true);
+		Part(Child("Fuel", t, 0, 1, -1));
+		Part(Child("Engine", t, 0, 1, 1), wrench: true);
+		setup?.Invoke(car, t);
+		body.SetActive(true);
+		StandIn.Frame(0.1f);
+		return car;
+	}
+
+	/// <summary>The rig's parts: [0] the back wheel, [1] the fuel, [2] the engine, then the type's own.</summary>
+	static DamageCarPart[] Parts(CarPhysics car) { return car.GetComponentsInChildren<DamageCarPart>(); }
+
+	static void Hold(KeyCode key, int frames, float dt = 0.1f)
+	{
+		StandIn.SetKey(key, true);
+		Frames(frames, dt);
+		StandIn.SetKey(key, false);
+	}
+
+	// J23: the player on foot
+
+	static CM_PlayerController Player(out CustomFpsController fps)
+	{
+		var player = Child("Player", null, 0, 0, -4, typeof(CustomFpsController), typeof(vp_SimpleCrosshair), typeof(vp_FPPlayerEventHandler), typeof(Joy_FPInput));
+		Child("FPSCamera", player.transform, 0, 1.6f, -4, typeof(Camera), typeof(vp_FPCamera));
+		Child("WeaponCamera", null, 0, 0, 0, typeof(Camera));
+		fps = player.GetComponent<CustomFpsController>();
+		return new GameObject("PlayerController").AddComponent<CM_PlayerController>();
+	}
+
+	[Fact]
+	public void J23_PlayerEntersTheFacedVehicleAndLeavesThroughAClearExit()
+	{
+		World();
+		var car = Rig<CarPhysics>(CarPhysics.VehicleTypes.Truck, false);
+		Player(out var fps);
+		Frames(1);
+		Assert.False(car.vehicleCamera.gameObject.activeSelf);
+		Press(KeyCode.F);
+		Assert.Same(car, CM_PlayerController.currentCar);
+		Assert.True(car.isPlayerControlled);
+		Assert.True(car.vehicleCamera.gameObject.activeSelf);
+		Assert.False(fps.gameObject.activeSelf);
+		Assert.True(Screen.lockCursor);
+
+		var wall = Child("Wall", null, -1.5f, 1.5f, 0, typeof(BoxCollider));
+		Press(KeyCode.F);
+		Assert.Null(CM_PlayerController.currentCar);
+		Assert.False(car.isPlayerControlled);
+		Assert.True(fps.gameObject.activeSelf);
+		Assert.Equal(car.exitSpot2.transform.position, fps.transform.position);
+		Assert.False(car.vehicleCamera.gameObject.activeSelf);
+
+		fps.transform.position = new Vector3(0, 0, -4);
+		Press(KeyCode.F);
+		Child("Wall2", null, 1.5f, 1.5f, 0, typeof(BoxCollider));
+		Press(KeyCode.F);
+		Assert.Same(car, CM_PlayerController.currentCar);
+		UnityEngine.Object.Destroy(wall);
+		Press(KeyCode.F);
+		Assert.Equal(car.exitSpot.transform.position, fps.transform.position);
+		Assert.Empty(StandIn.Errors);
+	}
+
+	[Fact]
+	public void J23_PauseFreezesThePlayerAndJoyInputMapsTheBindings()
+	{
+		World();
+		Player(out var fps);
+		var events = fps.GetComponent<vp_FPPlayerEventHandler>();
+		var input = fps.GetComponent<Joy_FPInput>();
+		var weaponCamera = GameObject.Find("WeaponCamera").GetComponent<Camera>();
+		Screen.lockCursor = true;
+		foreach (var key in new[] { KeyCode.W, KeyCode.A, KeyCode.LeftShift, KeyCode.Space, KeyCode.C, KeyCode.F, KeyCode.E, KeyCode.Alpha3, KeyCode.Mouse0 })
+			StandIn.SetKey(key, true);
+		Frames(1);
+		Assert.Equal(new Vector2(-1, 1), events.InputMoveVector.Value);
+		Assert.True(events.Run.Active && events.Jump.Active && events.Crouch.Active && events.Interact.Active && events.Attack.Active);
+		Assert.Equal(1, events.SetNextWeapon.Tries);
+		Assert.Equal(3, events.SetWeapon.Argument);
+		Frames(1);
+		Assert.False(events.Interact.Active);
+
+		GameController.isPaused = true;
+		Frames(1);
+		Assert.True(fps.States["Freeze"] && fps.GetComponentInChildren<vp_FPCamera>().States["Freeze"]);
+		Assert.False(input.enabled || weaponCamera.enabled || fps.GetComponent<vp_SimpleCrosshair>().enabled);
+		GameController.isPaused = false;
+		Frames(1);
+		Assert.False(fps.States["Freeze"]);
+		Assert.True(input.enabled && weaponCamera.enabled && fps.GetComponent<vp_SimpleCrosshair>().enabled);
+		GameController.state = GameController.States.GameOver;
+		Frames(1);
+		Assert.True(fps.States["Freeze"]);
+		Assert.False(input.enabled);
+	}
+}
