@@ -174,4 +174,80 @@ public class VehicleTests : SceneTest
 		Assert.True(fps.States["Freeze"]);
 		Assert.False(input.enabled);
 	}
+
+	// J24: driving
+
+	[Fact]
+	public void J24_DrivingTorqueSteeringBrakesBeeperCameraAndGauges()
+	{
+		World();
+		var car = Rig<CarPhysics>(CarPhysics.VehicleTypes.Truck);
+		StandIn.SetKey(KeyCode.W, true);
+		Hold(KeyCode.D, 3);
+		Assert.Equal(25f, car.WColBack[1].motorTorque);
+		Assert.Equal(0f, car.WColBack[1].brakeTorque);
+		Assert.Equal(30f, car.WColForward[0].steerAngle);
+		Assert.Equal(30f, car.steeringWheel.transform.localEulerAngles.y, 2);
+		Assert.True(Parts(car)[2].durability < 100 && Parts(car)[1].durability < 100);
+		car.rigidbody.velocity = new Vector3(0, 0, 2);
+		StandIn.SetKey(KeyCode.W, false);
+		Frames(1);
+		Assert.Equal(300f, car.speedometer.transform.localEulerAngles.z, 2);
+		Assert.Equal(50f, car.WColBack[0].brakeTorque);
+		Assert.Equal(0f, car.WColBack[0].motorTorque);
+		Assert.False(car.backupSound.enabled);
+		Hold(KeyCode.S, 1);
+		Assert.Equal(-25f, car.WColBack[0].motorTorque);
+		Assert.True(car.backupSound.enabled && car.engineSound.enabled);
+		Press(KeyCode.C);
+		Assert.True(car.vehicleFppCamera.gameObject.activeSelf);
+		Assert.False(car.vehicleCamera.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void J24_LiftedWheelsBrokenPartsEmptyTankPauseLeavingAndReset()
+	{
+		World();
+		var car = Rig<CarPhysics>(CarPhysics.VehicleTypes.Bulldozer);
+		var parts = Parts(car);
+		var wheel = car.WColForward[0].transform;
+		wheel.position += new Vector3(0, 5, 0);
+		StandIn.SetKey(KeyCode.D, true);
+		Hold(KeyCode.W, 1);
+		Assert.Equal(12.5f, car.WColBack[0].motorTorque);
+		Assert.Equal(0f, car.WColForward[1].steerAngle);
+		parts[2].durability = 0;
+		Hold(KeyCode.W, 1);
+		Assert.Equal(115f, car.WColBack[0].brakeTorque);
+		Assert.Equal(0f, car.WColBack[0].motorTorque);
+		parts[2].durability = 100;
+		parts[1].durability = 0;
+		Hold(KeyCode.W, 1);
+		Assert.False(car.engineSound.enabled);
+		Assert.Equal(1005f, car.WColBack[1].brakeTorque);
+
+		parts[1].durability = 100;
+		car.transform.position = new Vector3(5, 2, 9);
+		car.rigidbody.velocity = Vector3.one;
+		car.outOfFuel = true;
+		car.LoadStartPositions();
+		Assert.Equal(9f, car.transform.position.z);
+		car.outOfFuel = false;
+		car.LoadStartPositions();
+		Assert.Equal(new Vector3(0, 2, 0), car.transform.position);
+		Assert.Equal(0.5f, wheel.position.y, 4);
+		Assert.Equal(Vector3.zero, car.rigidbody.velocity);
+
+		GameController.isPaused = true;
+		Hold(KeyCode.W, 1);
+		Assert.Equal(1005f, car.WColBack[0].brakeTorque);
+		Assert.False(car.engineSound.enabled);
+		GameController.isPaused = false;
+		Hold(KeyCode.W, 1);
+		Assert.Equal(0f, car.WColBack[0].brakeTorque);
+		car.isPlayerControlled = false;
+		Hold(KeyCode.W, 1);
+		Assert.Equal(1005f, car.WColBack[0].brakeTorque);
+		Assert.False(car.vehicleCamera.gameObject.activeSelf || car.worker.activeSelf);
+	}
 }
