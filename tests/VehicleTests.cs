@@ -90,6 +90,29 @@ public class VehicleTests : SceneTest
 	/// <summary>The rig's parts: [0] the back wheel, [1] the fuel, [2] the engine, then the type's own.</summary>
 	static DamageCarPart[] Parts(CarPhysics car) { return car.GetComponentsInChildren<DamageCarPart>(); }
 
+	/// <summary>Records the dig progress sent to the ground (a task counter's message).</summary>
+	class DigProgress : MonoBehaviour { public int total; void OnAddDigProgress(int size) { total += size; } }
+
+	/// <summary>Diggable ground on layer 17: a 3x3 vertex grid over 2x2 units, top at y 0, centred at x, z.</summary>
+	static DiggableLandController Dirt(float x, float z)
+	{
+		var go = Inactive("Dirt");
+		go.layer = 17;
+		go.transform.position = new Vector3(x, 0, z);
+		var box = go.AddComponent<BoxCollider>();
+		box.center = new Vector3(0, -0.1f, 0);
+		box.size = new Vector3(2, 0.2f, 2);
+		var vertices = new Vector3[9];
+		var triangles = new System.Collections.Generic.List<int>();
+		for (int i = 0; i < 9; i++) vertices[i] = new Vector3(i % 3 - 1, 0, i / 3 - 1);
+		foreach (int a in new[] { 0, 1, 3, 4 }) triangles.AddRange(new[] { a, a + 3, a + 1, a + 1, a + 3, a + 4 });
+		go.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = vertices, triangles = triangles.ToArray() };
+		go.AddComponent<DigProgress>();
+		var land = go.AddComponent<DiggableLandController>();
+		go.SetActive(true);
+		return land;
+	}
+
 	static void Hold(KeyCode key, int frames, float dt = 0.1f)
 	{
 		StandIn.SetKey(key, true);
@@ -249,5 +272,63 @@ public class VehicleTests : SceneTest
 		Hold(KeyCode.W, 1);
 		Assert.Equal(1005f, car.WColBack[0].brakeTorque);
 		Assert.False(car.vehicleCamera.gameObject.activeSelf || car.worker.activeSelf);
+	}
+
+	// J25: truck
+
+	static void Truck(TruckPhysics truck, Transform t)
+	{
+		truck.truckFullnessBack = Child("Load", t, 0, 3, -1, typeof(MeshRenderer));
+		truck.hydraulicPartForRotation = Child("Tipper", t, 0, 3, -1, typeof(HingeJoint));
+		truck.truckArmJoint = truck.hydraulicPartForRotation.GetComponent<HingeJoint>();
+		truck.sandDropSpot = Child("SandSpot", t, 0, 3, -3);
+		truck.sandDropParticle = Child("Sand", t, 0, 3, -3, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		truck.backDoorTruck = Child("Door", t, 0, 3, -2.5f, typeof(HingeJoint)).GetComponent<HingeJoint>();
+		truck.truckFullness = 1;
+	}
+
+	[Fact]
+	public void J25_TruckTipsItsLoadOntoTheGround()
+	{
+		World();
+		var dirt = Dirt(0, -3);
+		var truck = Rig<TruckPhysics>(CarPhysics.VehicleTypes.Truck, setup: Truck);
+		Hold(KeyCode.Mouse0, 1);
+		Assert.Equal(10f, truck.truckArmJoint.motor.targetVelocity);
+		Frames(1);
+		Assert.Equal(-0.6f, truck.truckArmJoint.motor.targetVelocity);
+		Hold(KeyCode.Mouse1, 1);
+		Assert.Equal(-10f, truck.truckArmJoint.motor.targetVelocity);
+		Assert.Equal(0f, truck.backDoorTruck.limits.max);
+		truck.hydraulicPartForRotation.transform.localEulerAngles = new Vector3(40, 0, 0);
+		Frames(16, 0.125f);
+		Assert.Equal(0.84f, truck.GetLoadState(), 3);
+		Assert.Equal(0.84f, truck.truckFullnessBack.transform.localScale.y, 3);
+		Assert.Equal(150f, truck.sandDropParticle.emissionRate);
+		Assert.Equal(90f, truck.backDoorTruck.limits.max);
+		Assert.Equal(1, dirt.GetComponent<DigProgress>().total);
+		Assert.True(dirt.GetAverage() > 0);
+		Assert.Empty(StandIn.Errors);
+	}
+
+	[Fact]
+	public void J25_DoorLockTogglesAndABlockedTruckStaysPinned()
+	{
+		World();
+		var truck = Rig<TruckPhysics>(CarPhysics.VehicleTypes.Truck, setup: Truck);
+		truck.SendMessage("ToggleLock");
+		Assert.Equal(90f, truck.backDoorTruck.limits.max);
+		truck.SendMessage("ToggleLock");
+		Assert.Equal(0f, truck.backDoorTruck.limits.max);
+		truck.truckFullness = 0;
+		truck.blockedMech = true;
+		truck.truckArmJoint.limits = new JointLimits { min = -40, max = 40 };
+		truck.hydraulicPartForRotation.transform.localEulerAngles = new Vector3(40, 0, 0);
+		Hold(KeyCode.Mouse0, 1);
+		truck.SendMessage("ToggleLock");
+		Assert.Equal(new JointLimits(), truck.truckArmJoint.limits);
+		Assert.Equal(0f, truck.truckArmJoint.motor.targetVelocity);
+		Assert.Equal(0f, truck.backDoorTruck.limits.max);
+		Assert.False(truck.truckFullnessBack.renderer.enabled);
 	}
 }
