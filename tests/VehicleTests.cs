@@ -331,4 +331,37 @@ public class VehicleTests : SceneTest
 		Assert.Equal(0f, truck.backDoorTruck.limits.max);
 		Assert.False(truck.truckFullnessBack.renderer.enabled);
 	}
+
+	// J26: forklift
+
+	[Fact]
+	public void J26_ForkliftLiftsWithinItsRangeAndTiltsTheArm()
+	{
+		World();
+		var lift = Rig<ForkliftPhysics>(CarPhysics.VehicleTypes.Forklift, setup: (f, t) =>
+		{
+			f.railedLift = Child("Lift", t, 0, 2, 2, typeof(ConfigurableJoint)).GetComponent<ConfigurableJoint>();
+			Part(f.railedLift.gameObject);
+			f.railedLiftArm = Child("Mast", t, 0, 2, 2, typeof(HingeJoint)).GetComponent<HingeJoint>();
+			f.engineParticles = Child("Smoke", t, 0, 3, 0, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			f.fuel = Parts(f)[1];
+		});
+		Hold(KeyCode.Mouse0, 5, 0.5f);
+		Assert.Equal(new Vector3(0, -1.2f, 0), lift.railedLift.targetPosition);
+		Assert.True(lift.railedLift.GetComponent<DamageCarPart>().durability < 100);
+		Hold(KeyCode.Mouse1, 6, 0.5f);
+		Assert.Equal(new Vector3(0, 1.5f, 0), lift.railedLift.targetPosition);
+		Hold(KeyCode.Q, 1);
+		Assert.Equal(22f, lift.railedLiftArm.motor.targetVelocity);
+		Hold(KeyCode.E, 1);
+		Frames(1);
+		Assert.Equal(-22f, lift.railedLiftArm.motor.targetVelocity);
+		Assert.Equal(30f, lift.engineParticles.emissionRate);
+		lift.fuel.durability = 0;
+		Hold(KeyCode.Mouse0, 1);
+		Hold(KeyCode.Q, 1);
+		Assert.Equal(1.5f, lift.currentTargetYRailedLift);
+		Assert.Equal(-22f, lift.railedLiftArm.motor.targetVelocity);
+		Assert.Equal(0f, lift.engineParticles.emissionRate);
+	}
 }
