@@ -364,4 +364,73 @@ public class VehicleTests : SceneTest
 		Assert.Equal(-22f, lift.railedLiftArm.motor.targetVelocity);
 		Assert.Equal(0f, lift.engineParticles.emissionRate);
 	}
+
+	// J27: crane
+
+	static HingeJoint Hinge(string name, Transform t) { return Child(name, t, 0, 3, 0, typeof(HingeJoint)).GetComponent<HingeJoint>(); }
+
+	[Fact]
+	public void J27_CraneSwitchesToWorkingModeAndWorksItsArmsAndRope()
+	{
+		World(9);
+		var crane = Rig<CranePhysics>(CarPhysics.VehicleTypes.Crane, setup: (c, t) =>
+		{
+			c.fuelCrane = Parts(c)[1];
+			c.ultimateRope = Child("RopeStart", t, 0, 8, 4, typeof(UltimateRope)).GetComponent<UltimateRope>();
+			c.ultimateRope.RopeStart = c.ultimateRope.gameObject;
+			c.ultimateRope.ExtensibleLength = 10;
+			c.cameraCraneSpot = Child("CameraSpot", t, 0, 8, 4);
+			c.hook = Child("Hook", t, 0, 5, 4, typeof(BoxCollider));
+			c.craneHookCollider = c.hook.GetComponent<BoxCollider>();
+			c.projectedTextureContainer = Child("Projector", t, 0, 0, 0);
+			c.blockedMessage = new SoLocalizationText { identifier = "Hook busy" };
+			c.craneArmJoint = Hinge("Arm", t);
+			c.craneVerticalArmJoint = Hinge("Boom", t);
+			c.craneStrechArmJoint = Child("Telescope", t, 0, 3, 8, typeof(ConfigurableJoint)).GetComponent<ConfigurableJoint>();
+			c.fakeCraneStrechArmJoint2 = Child("Section2", t, 0, 3, 0);
+			c.fakeCraneStrechArmJoint3 = Child("Section3", t, 0, 3, 0);
+			c.secondTppCameraLocation = Child("Tpp2", Child("Cabin", t, 0, 3, 0).transform, 0, 6, 0).transform;
+		});
+		Hold(KeyCode.W, 1);
+		Assert.Equal(25f, crane.WColBack[0].motorTorque);
+		Press(KeyCode.Tab);
+		Assert.False(crane.isMovingMode);
+		Assert.NotNull(crane.GetComponent<FixedJoint>());
+		Assert.Same(crane.secondTppCameraLocation.parent, crane.vehicleCamera.transform.parent);
+		Assert.Equal(-4f, crane.fakeCraneStrechArmJoint2.transform.localPosition.x, 4);
+		StandIn.SetKey(KeyCode.A, true);
+		Frames(1);
+		Assert.Equal(1110f, crane.WColBack[0].brakeTorque);
+		Assert.Equal(-5f, crane.craneArmJoint.motor.targetVelocity);
+		crane.craneArmJoint.transform.localEulerAngles = new Vector3(20, 0, 0);
+		Hold(KeyCode.A, 1);
+		Frames(1);
+		Assert.True(crane.craneArmJoint.useLimits);
+		Assert.Equal(20f, crane.craneArmJoint.limits.min, 3);
+		Assert.Equal(20f, crane.craneArmJoint.limits.max, 3);
+		Hold(KeyCode.W, 20, 1);
+		Assert.Equal(80f, crane.craneVerticalArmJoint.spring.targetPosition);
+		Hold(KeyCode.Q, 2, 1);
+		Assert.Equal(7f, crane.craneStrechArmJoint.targetPosition.x, 4);
+		Hold(KeyCode.Q, 12, 1);
+		Assert.Equal(-12f, crane.craneStrechArmJoint.targetPosition.x);
+		Hold(KeyCode.Mouse0, 3, 1);
+		Assert.Equal(3f, crane.ultimateRope.m_fCurrentExtension, 4);
+		Frames(1);
+		Assert.Equal(5f, crane.cameraCraneSpot.transform.position.y, 4);
+		crane.hook.transform.position = new Vector3(0, 0.5f, 4);
+		Hold(KeyCode.Mouse1, 5, 1);
+		Assert.Equal(0f, crane.ultimateRope.m_fCurrentExtension);
+		Assert.Equal(1.9f, crane.cameraCraneSpot.transform.position.y, 4);
+		Assert.True(crane.fuelCrane.durability < 85);
+
+		crane.craneHookCollider.enabled = false;
+		Press(KeyCode.Tab);
+		Assert.False(crane.isMovingMode);
+		Assert.Equal("Hook busy", GameObject.Find("Notice").GetComponent<TextMesh>().text);
+		crane.craneHookCollider.enabled = true;
+		Press(KeyCode.Tab);
+		Assert.True(crane.isMovingMode);
+		Assert.Null(crane.GetComponent<FixedJoint>());
+	}
 }
