@@ -433,4 +433,67 @@ public class VehicleTests : SceneTest
 		Assert.True(crane.isMovingMode);
 		Assert.Null(crane.GetComponent<FixedJoint>());
 	}
+
+	// J28: excavator
+
+	static ParticleSystem Particles(string name, Transform t) { return Child(name, t, 0, 3, 0, typeof(ParticleSystem)).GetComponent<ParticleSystem>(); }
+
+	[Fact]
+	public void J28_ExcavatorDrivesOnTracksDigsAndDumpsInOpenAir()
+	{
+		World();
+		var dirt = Dirt(0, 4);
+		var digger = Rig<ExcavatorPhysics>(CarPhysics.VehicleTypes.Excavator, setup: (e, t) =>
+		{
+			var parts = Parts(e);
+			e.leftExcavatorTrackDamagePart = parts[0];
+			e.fuelExcavator = parts[1];
+			e.rightExcavatorTrackDamagePart = parts[2];
+			e.projectedTextureContainer = Child("Projector", t, 0, 0, 0);
+			e.excavatorArm = Child("Stick", t, 0, 3, 2, typeof(Rigidbody), typeof(HingeJoint)).GetComponent<HingeJoint>();
+			e.excavatorTurretJoint = Hinge("Turret", t);
+			e.excavatorArm1Joint = Hinge("Boom", t);
+			e.excavatorLeftLever = Child("LeverL", t, 0, 3, 0);
+			e.excavatorRightLever = Child("LeverR", t, 0, 3, 0);
+			e.excavatorShovel = Child("Bucket", t, 0, 5, 4, typeof(HingeJoint));
+			Part(e.excavatorShovel);
+			e.excavatorDirt = Child("BucketDirt", t, 0, 5, 4, typeof(MeshRenderer));
+			e.excavatorSandParticle = Particles("Dump", t);
+			e.engineParticles = Particles("Smoke", t);
+			e.shovelDigParticle = Particles("Dig", t);
+			e.digCastSpot = Child("Teeth", t, 0, 0.5f, 4);
+		});
+		Hold(KeyCode.W, 1);
+		Assert.Equal(25f, digger.WColLeft[1].motorTorque);
+		Assert.Equal(25f, digger.WColRight[1].motorTorque);
+		Hold(KeyCode.A, 1);
+		Assert.Equal(-25f, digger.WColLeft[0].motorTorque);
+		Assert.Equal(25f, digger.WColRight[0].motorTorque);
+		Assert.True(digger.fuelExcavator.durability < 100);
+		Press(KeyCode.Tab);
+		Assert.NotNull(digger.GetComponent<FixedJoint>());
+		Hold(KeyCode.D, 1);
+		Assert.Equal(1110f, digger.WColLeft[0].brakeTorque);
+		Assert.Equal(35f, digger.excavatorTurretJoint.motor.targetVelocity);
+		Hold(KeyCode.S, 1);
+		Assert.Equal(25f, digger.excavatorArm1Joint.motor.targetVelocity);
+		Hold(KeyCode.E, 2);
+		Frames(1);
+		Assert.Equal(6f, digger.excavatorShovel.GetComponent<HingeJoint>().spring.targetPosition, 4);
+
+		Hold(KeyCode.Mouse1, 2);
+		Assert.Equal(25f, digger.excavatorArm.motor.targetVelocity);
+		Assert.True(digger.excavatorDirt.renderer.enabled);
+		digger.digCastSpot.transform.position = new Vector3(0, 5, 4);
+		Frames(12);
+		Assert.False(digger.excavatorDirt.renderer.enabled);
+		Assert.Equal(3, dirt.GetComponent<DigProgress>().total);
+		Assert.Empty(StandIn.Errors);
+
+		Press(KeyCode.Tab);
+		Assert.Null(digger.GetComponent<FixedJoint>());
+		digger.rightExcavatorTrackDamagePart.durability = 0;
+		Hold(KeyCode.W, 1);
+		Assert.Equal(0f, digger.WColLeft[0].motorTorque + digger.WColLeft[0].brakeTorque);
+	}
 }
