@@ -496,4 +496,49 @@ public class VehicleTests : SceneTest
 		Hold(KeyCode.W, 1);
 		Assert.Equal(0f, digger.WColLeft[0].motorTorque + digger.WColLeft[0].brakeTorque);
 	}
+
+	// J29: crawler crane
+
+	[Fact]
+	public void J29_CrawlerCraneDrivesThenTurnsLiftsAndWindsItsRope()
+	{
+		World();
+		var crawler = Rig<CrawlerPhysics>(CarPhysics.VehicleTypes.Crawler, setup: (c, t) =>
+		{
+			var parts = Parts(c);
+			c.leftCrawlerTrackDamagePart = parts[0];
+			c.fuelCrawler = parts[1];
+			c.rightCrawlerTrackDamagePart = parts[2];
+			c.engineParticles = Particles("Smoke", t);
+			c.ultimateRope = Child("RopeStart", t, 0, 8, 4, typeof(UltimateRope)).GetComponent<UltimateRope>();
+			c.ultimateRope.ExtensibleLength = 10;
+			c.excavatorTurretJoint = Hinge("Turret", t);
+			c.excavatorArm1Joint = Hinge("Jib", t);
+			c.excavatorLeftLever = Child("LeverL", t, 0, 3, 0);
+			c.excavatorRightLever = Child("LeverR", t, 0, 3, 0);
+			c.secondTppCameraLocation = Child("Tpp2", Child("Cabin", t, 0, 3, 0).transform, 0, 6, 0).transform;
+		});
+		StandIn.SetKey(KeyCode.D, true);
+		Hold(KeyCode.S, 1);
+		Assert.Equal(-25f, crawler.WColLeft[0].motorTorque);
+		Assert.Equal(-12.5f, crawler.WColRight[0].motorTorque);
+		Assert.Equal(30f, crawler.engineParticles.emissionRate);
+		Press(KeyCode.Tab);
+		Assert.Same(crawler.secondTppCameraLocation.parent, crawler.vehicleCamera.transform.parent);
+		Hold(KeyCode.W, 1);
+		StandIn.SetKey(KeyCode.D, false);
+		Assert.Equal(1110f, crawler.WColRight[1].brakeTorque);
+		Assert.Equal(14f, crawler.excavatorTurretJoint.motor.targetVelocity);
+		Assert.Equal(-7f, crawler.excavatorArm1Joint.motor.targetVelocity);
+		Hold(KeyCode.Mouse0, 3, 0.5f);
+		Assert.Equal(6f, crawler.ultimateRope.m_fCurrentExtension);
+		Hold(KeyCode.Mouse1, 5, 0.5f);
+		Assert.Equal(3f, crawler.ultimateRope.m_fCurrentExtension);
+		crawler.fuelCrawler.durability = 0;
+		Hold(KeyCode.A, 1);
+		Assert.Equal(0f, crawler.excavatorTurretJoint.motor.targetVelocity);
+		Assert.Equal(0f, crawler.engineParticles.emissionRate);
+		Press(KeyCode.Tab);
+		Assert.True(crawler.isMovingMode);
+	}
 }
