@@ -541,4 +541,58 @@ public class VehicleTests : SceneTest
 		Press(KeyCode.Tab);
 		Assert.True(crawler.isMovingMode);
 	}
+
+	// J30: front loader
+
+	[Fact]
+	public void J30_FrontLoaderSteersItsFrontPartWorksArmAndShovelAndSpikesBreakThings()
+	{
+		World(9);
+		var loader = Rig<FrontLoaderPhysics>(CarPhysics.VehicleTypes.Bulldozer, setup: (f, t) =>
+		{
+			f.fuel = Parts(f)[1];
+			f.engineParticles = Particles("Smoke", t);
+			f.bulldozerPartFrontJoint = Hinge("Front", t);
+			f.bulldozerArmJoint = Hinge("Arm", t);
+			f.bulldozerArmJoint.limits = new JointLimits { min = -30, max = 60 };
+			Part(f.bulldozerArmJoint.gameObject);
+			f.bulldozerShovelJoint = Hinge("Shovel", t);
+			f.frontEndLoaderSpikes = Child("Spikes", t, 0, 0.1f, 2.5f);
+			Particles("Dust", f.frontEndLoaderSpikes.transform);
+			f.axisOneJoy = Child("Joystick", t, 0, 3, 1);
+		});
+		var rock = Child("Rock", null, 0, 0.1f, 4, typeof(BoxCollider), typeof(SpawnOnVehicleImpact));
+		rock.tag = "SpikesDestroy";
+		rock.GetComponent<SpawnOnVehicleImpact>().destroyedPrefab = Prefab("Rubble");
+		StandIn.SetKey(KeyCode.A, true);
+		Hold(KeyCode.W, 1);
+		StandIn.SetKey(KeyCode.A, false);
+		Assert.Equal(25f, loader.WColBack[0].motorTorque);
+		Assert.Equal(-500f, loader.bulldozerPartFrontJoint.motor.targetVelocity);
+		loader.rigidbody.velocity = new Vector3(0, 0, 2);
+		Hold(KeyCode.W, 2);
+		Assert.Equal(5f, loader.WColBack[0].motorTorque, 4);
+		Assert.Equal(1f, loader.rigidbody.velocity.z);
+		Assert.False(rock);
+		Assert.NotNull(GameObject.Find("Rubble(Clone)"));
+
+		StandIn.SetKey(KeyCode.Mouse0, true);
+		Frames(1);
+		Assert.Equal(60f, loader.bulldozerArmJoint.limits.max);
+		loader.bulldozerArmJoint.transform.localEulerAngles = new Vector3(10, 0, 0);
+		Hold(KeyCode.Mouse0, 1);
+		Assert.Equal(25f, loader.bulldozerArmJoint.motor.targetVelocity);
+		Hold(KeyCode.Q, 1);
+		Assert.Equal(13f, loader.bulldozerArmJoint.limits.max, 3);
+		Assert.Equal(7f, loader.bulldozerArmJoint.limits.min, 3);
+		Assert.Equal(-17f, loader.bulldozerShovelJoint.spring.targetPosition, 4);
+		Assert.Equal(358f, loader.axisOneJoy.transform.localEulerAngles.z, 3);
+		loader.bulldozerArmJoint.GetComponent<DamageCarPart>().durability = 0;
+		Frames(1);
+		Assert.Equal(-12f, loader.bulldozerArmJoint.motor.targetVelocity);
+		GameController.isPaused = true;
+		Hold(KeyCode.D, 1);
+		Assert.Equal(0f, loader.bulldozerPartFrontJoint.motor.targetVelocity);
+		Assert.Equal(0f, loader.engineParticles.emissionRate);
+	}
 }
