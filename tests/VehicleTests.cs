@@ -590,9 +590,17 @@ public class VehicleTests : SceneTest
 		loader.bulldozerArmJoint.GetComponent<DamageCarPart>().durability = 0;
 		Frames(1);
 		Assert.Equal(-12f, loader.bulldozerArmJoint.motor.targetVelocity);
+		StandIn.SetKey(KeyCode.D, true);
+		Frames(1);
 		GameController.isPaused = true;
-		Hold(KeyCode.D, 1);
+		Frames(1);
 		Assert.Equal(0f, loader.bulldozerPartFrontJoint.motor.targetVelocity);
 		Assert.Equal(0f, loader.engineParticles.emissionRate);
+		GameController.isPaused = false;
+		Frames(1);
+		Assert.Equal(500f, loader.bulldozerPartFrontJoint.motor.targetVelocity);
+		loader.fuel.durability = 0;
+		Frames(1);
+		Assert.Equal(0f, loader.bulldozerPartFrontJoint.motor.targetVelocity);
 	}
 }

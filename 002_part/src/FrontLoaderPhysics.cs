@@ -94,10 +94,9 @@ public class FrontLoaderPhysics : CarPhysics
 		if (rigidbody.velocity.sqrMagnitude < 0.01f) {
 			rotationSpring.targetVelocity = 0;
 		}
-		// With no fuel the target velocity is cleared but never written back to the joint, so the
-		// motor keeps its previous setting.
 		if (fuel.durability <= 0) {
 			rotationSpring.targetVelocity = 0;
+			bulldozerPartFrontJoint.motor = rotationSpring;
 			return;
 		}
 		if (Mathf.Abs (cInput.GetAxis ("Horizontal")) > 0) {
