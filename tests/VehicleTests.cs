@@ -603,4 +603,53 @@ public class VehicleTests : SceneTest
 		Frames(1);
 		Assert.Equal(0f, loader.bulldozerPartFrontJoint.motor.targetVelocity);
 	}
+
+	// J31: concrete mixer
+
+	[Fact]
+	public void J31_ConcreteMixerDrivesSwingsItsArmsAndPoursConcrete()
+	{
+		World();
+		var dirt = Dirt(0, 0);
+		var mixer = Rig<ConcreteMixerPhysics>(CarPhysics.VehicleTypes.ConcreteMixer, setup: (m, t) =>
+		{
+			m.fuel = Parts(m)[1];
+			m.projectedTextureContainer = Child("Projector", t, 0, 0, 0);
+			m.spillParticle = Particles("Chute", t);
+			m.concreteMixerArmJoint = Hinge("Arm1", t);
+			m.concreteMixerArmJointTwo = Hinge("Arm2", t);
+			m.concreteMixerArmJointTwo.limits = new JointLimits { min = -10, max = 50 };
+			m.concreteMixerArmJointThree = Hinge("Arm3", t);
+			m.concreteMixerArmJointThree.limits = new JointLimits { min = -90, max = 0 };
+		});
+		StandIn.SetKey(KeyCode.D, true);
+		Hold(KeyCode.W, 1);
+		Assert.Equal(25f, mixer.WColBack[0].motorTorque);
+		Assert.Equal(30f, mixer.WColForward[0].steerAngle);
+		Press(KeyCode.Tab);
+		Assert.False(mixer.isMovingMode);
+		Assert.True(mixer.projectedTextureContainer.activeSelf);
+		Hold(KeyCode.W, 1);
+		StandIn.SetKey(KeyCode.D, false);
+		Assert.Equal(1110f, mixer.WColBack[0].brakeTorque);
+		Assert.Equal(10f, mixer.concreteMixerArmJoint.motor.targetVelocity);
+		Assert.False(mixer.concreteMixerArmJoint.useLimits);
+		Assert.Equal(10f, mixer.concreteMixerArmJointTwo.motor.targetVelocity);
+		Assert.Equal(50f, mixer.concreteMixerArmJointTwo.limits.max);
+		Hold(KeyCode.Q, 1);
+		Assert.Equal(10f, mixer.concreteMixerArmJointThree.motor.targetVelocity);
+		Assert.Equal(-90f, mixer.concreteMixerArmJointThree.limits.min);
+		Assert.Equal(0f, mixer.concreteMixerArmJointTwo.limits.max);
+		Assert.True(mixer.concreteMixerArmJoint.useLimits);
+
+		Hold(KeyCode.Mouse0, 6, 0.125f);
+		Assert.Equal(99.5f, mixer.GetLoadState());
+		Assert.Equal(70f, mixer.spillParticle.emissionRate);
+		Assert.Equal(1, dirt.GetComponent<DigProgress>().total);
+		Assert.True(mixer.fuel.durability < 100);
+		Frames(1);
+		Assert.True(dirt.GetAverage() > 0);
+		Assert.Equal(0f, mixer.spillParticle.emissionRate);
+		Assert.Empty(StandIn.Errors);
+	}
 }

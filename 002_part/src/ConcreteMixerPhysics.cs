@@ -325,8 +325,7 @@ public class ConcreteMixerPhysics : CarPhysics {
 
         if (cInput.GetButton("FunctionQ"))
         {
-            // This joint is given arm2Limits, the range saved from the second joint, not its own.
-            concreteMixerArmJointThree.limits = arm2Limits;
+            concreteMixerArmJointThree.limits = arm3Limits;
             motor.targetVelocity = 10f;
             isMovingMechanism = true;
             // Q and E turn the third joint at +10 and -10 and store its angle so the limits can
@@ -335,7 +334,7 @@ public class ConcreteMixerPhysics : CarPhysics {
         }
         else if (cInput.GetButton("FunctionE"))
         {
-            concreteMixerArmJointThree.limits = arm2Limits;
+            concreteMixerArmJointThree.limits = arm3Limits;
             motor.targetVelocity = -10f;
             isMovingMechanism = true;
             currentTargetYArmJointThree = concreteMixerArmJointThree.angle;
