@@ -11,13 +11,6 @@ public class DamageDigTests : SceneTest
 		CustomFpsController.RemoveFromHand();
 	}
 
-	static SoLocalizationText Text(string s)
-	{
-		var text = ScriptableObject.CreateInstance<SoLocalizationText>();
-		text.identifier = s;
-		return text;
-	}
-
 	/// <summary>A level after the intro: the persistent GameController, a SoundHandler and the game GUI.</summary>
 	static GuiController Site()
 	{
@@ -26,21 +19,9 @@ public class DamageDigTests : SceneTest
 		Application.LoadLevel("site");
 		StandIn.Frame(0.1f);
 		new GameObject("Sound", typeof(SoundHandler));
-		var go = Inactive("Gui");
-		var gui = go.AddComponent<GuiController>();
-		gui.optionsGuiPrefab = Prefab("Options");
-		gui.gameGuiContainer = new GameObject("Game");
-		gui.custceneGuiContainer = new GameObject("Cutscene");
-		gui.blurCamera = new GameObject("Blur");
-		gui.walkingKeyboardLayout = new GameObject("Walking");
-		gui.keyboardLayoutSpot = new GameObject("Keys");
-		gui.missionDoneContainer = gui.pauseContainer = gui.failedContainer = new GameObject("Window", typeof(GuiWindow));
-		gui.noticeContainer = new GameObject("Notice", typeof(TextMesh), typeof(Animation));
-		gui.noticeRedContainer = new GameObject("RedNotice", typeof(TextMesh), typeof(Animation));
-		gui.repairProgressBarWindow = new GameObject("Repair").AddComponent<RepairProgressGuiWindow>();
+		var gui = Gui();
 		gui.repairProgressBarWindow.progressBar = new GameObject("Bar");
 		gui.repairDoneText = Text("Repaired");
-		go.SetActive(true);
 		return gui;
 	}
 

@@ -253,7 +253,6 @@ public class MapShopTests : SceneTest
 		StandIn.Frame(0.1f);
 	}
 
-	static SoLocalizationText Text(string id) { return new SoLocalizationText { identifier = id }; }
 
 	static ContractAsset Contract(int id, LocationAsset location, params ContractAsset[] needed)
 	{
@@ -399,21 +398,6 @@ public class MapShopTests : SceneTest
 		mesh.AddComponent<MeshFilter>();
 		mesh.AddComponent<MeshRenderer>();
 		return part;
-	}
-
-	// The mission's GUI, with the containers its Start and Update reach.
-	static void Gui()
-	{
-		var go = Inactive("Gui");
-		var gui = go.AddComponent<GuiController>();
-		gui.optionsGuiPrefab = Prefab("Options");
-		gui.gameGuiContainer = new GameObject("Game");
-		gui.custceneGuiContainer = new GameObject("Cutscene");
-		gui.blurCamera = new GameObject("Blur");
-		gui.noticeRedContainer = new GameObject("Notice");
-		gui.missionDoneContainer = gui.pauseContainer = gui.failedContainer = new GameObject("Windows", typeof(GuiWindow));
-		gui.repairProgressBarWindow = new GameObject("Repair").AddComponent<RepairProgressGuiWindow>();
-		go.SetActive(true);
 	}
 
 	static FreeplayListWindow Freeplay(params ContractAsset[] contracts)

@@ -12,13 +12,6 @@ public class MissionTests : SceneTest
 		counters.Clear();
 	}
 
-	static SoLocalizationText Text(string identifier)
-	{
-		var text = ScriptableObject.CreateInstance<SoLocalizationText>();
-		text.identifier = identifier;
-		return text;
-	}
-
 	static TaskAsset Task(string name, int amount)
 	{
 		var task = ScriptableObject.CreateInstance<TaskAsset>();

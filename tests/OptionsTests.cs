@@ -20,21 +20,14 @@ public class OptionsTests : SceneTest, IDisposable
 		return go;
 	}
 
-	static SoLocalizationText Localized(string identifier)
-	{
-		var text = ScriptableObject.CreateInstance<SoLocalizationText>();
-		text.identifier = identifier;
-		return text;
-	}
-
 	/// <summary>The options window with its labels and highlights, one button that sends it messages, and the GUI camera.</summary>
 	static OptionsWindow Options(out InteractiveGuiObjectMessage button)
 	{
 		new GameObject("GuiCamera").AddComponent<Camera>().gameObject.AddComponent<InteractiveCamera>();
 		var go = Inactive("Options");
 		var window = go.AddComponent<OptionsWindow>();
-		window.slTextOn = Localized("On");
-		window.slTextOff = Localized("Off");
+		window.slTextOn = Text("On");
+		window.slTextOff = Text("Off");
 		window.resolutionTextMesh = Child(go, "Resolution").AddComponent<TextMesh>();
 		window.languageTextMesh = Child(go, "Language").AddComponent<TextMesh>();
 		window.musicStateTextMesh = Child(go, "Music").AddComponent<TextMesh>();
@@ -142,7 +135,7 @@ public class OptionsTests : SceneTest, IDisposable
 	{
 		var title = Inactive("Title");
 		var titleMesh = title.AddComponent<TextMesh>();
-		title.AddComponent<LocalizedStringOnAwake>().localizedText = Localized("Minutes");
+		title.AddComponent<LocalizedStringOnAwake>().localizedText = Text("Minutes");
 		title.SetActive(true);
 		var window = Options(out var button);
 		Assert.Equal("English", window.languageTextMesh.text);
