@@ -57,9 +57,7 @@ public class CollapseKitElement : AbstractSliceHandler
         {
             var element = result.GetComponent<CollapseKitElement>();
             element.enabled = false;
-            // Splits mass evenly among the pieces: a 6 kg body cut in 3 gives each 2 kg, if each
-            // piece's mass was copied from the whole.
-            result.rigidbody.mass = result.rigidbody.mass / results.Length;
+            // The required SmashKit's handler already shares the mass among the pieces.
             result.rigidbody.constraints = RigidbodyConstraints.None;
         }
     }
