@@ -113,7 +113,7 @@ public class CameraHudTests : SceneTest
 	{
 		GameController.drawDistance = 1;
 		var effects = Prefab("Effects");
-		var ramp = new Texture2D();
+		var ramp = new Texture();
 		effects.AddComponent<ColorCorrectionEffect>().textureRamp = ramp;
 		var go = Inactive("MainCamera");
 		go.AddComponent<Camera>().farClipPlane = 3000;

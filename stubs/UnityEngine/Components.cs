@@ -16,7 +16,7 @@ namespace UnityEngine
 		public Vector3 velocity, angularVelocity, centerOfMass;
 		public RigidbodyConstraints constraints;
 		public bool freezeRotation, isKinematic, useGravity = true;
-		public float mass = 1f, drag, angularDrag = 0.05f;
+		public float mass = 1f;
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { velocity += Change(force, mode); }
@@ -166,7 +166,6 @@ namespace UnityEngine
 		public Rigidbody connectedBody;
 		public Vector3 anchor, connectedAnchor, axis = Vector3.right;
 		public bool autoConfigureConnectedAnchor = true;
-		public float breakForce = float.PositiveInfinity, breakTorque = float.PositiveInfinity;
 	}
 
 	public class HingeJoint : Joint
@@ -198,7 +197,7 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
+		public float fieldOfView = 60f, farClipPlane = 1000f, orthographicSize = 5f;
 		public bool orthographic;
 		public static Camera main
 		{
@@ -216,25 +215,22 @@ namespace UnityEngine
 		}
 	}
 
-	public class Texture : Object { public int width, height; }
+	public class Texture : Object { }
 	public class RenderTexture : Texture { }
-	public class Texture2D : Texture { }
 	public class Sprite : Object { }
-	public class Shader : Object { }
 
 	public class Material : Object
 	{
 		public Color color = Color.white;
 		public Vector2 mainTextureOffset;
-		public Texture mainTexture;
 		internal Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 		public Material() { }
 		public Material(Material source)
 		{
-			color = source.color; mainTextureOffset = source.mainTextureOffset; mainTexture = source.mainTexture;
+			color = source.color; mainTextureOffset = source.mainTextureOffset;
 			textures = new Dictionary<string, Texture>(source.textures); objectName = source.name;
 		}
-		public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; if (propertyName == "_MainTex") mainTexture = texture; }
+		public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { return textures.TryGetValue(propertyName, out var t) ? t : null; }
 		public bool HasProperty(string propertyName) { return propertyName == "_Color" || propertyName == "_MainTex" || textures.ContainsKey(propertyName); }
 	}
@@ -318,14 +314,13 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool loop, playOnAwake = true, mute;
+		public bool loop;
 		public float pitch = 1f, volume = 1f, time;
 		[NonSerialized] internal bool playing;
 		[NonSerialized] public double scheduledStartTime = -1;
 		public bool isPlaying { get { return playing; } }
 		public void Play() { if (clip != null) { playing = true; time = 0; } }
 		public void Stop() { playing = false; time = 0; }
-		public void Pause() { playing = false; }
 		public void SetScheduledStartTime(double time) { scheduledStartTime = time; }
 		// Called by the frame loop: time advances and wraps when looping, else the clip ends.
 		internal void Advance(float deltaTime)
@@ -343,7 +338,7 @@ namespace UnityEngine
 	{
 		public string name;
 		public AnimationClip clip;
-		public float speed = 1f, time, weight;
+		public float speed = 1f, time;
 		public bool enabled;
 		public float length { get { return clip != null ? clip.length : 0f; } }
 	}
@@ -351,7 +346,6 @@ namespace UnityEngine
 	public class Animation : Behaviour
 	{
 		public AnimationClip clip;
-		public bool playAutomatically = true;
 		[NonSerialized] Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		[NonSerialized] public string playing;
 		public void AddClip(AnimationClip clip, string newName) { states[newName] = new AnimationState { name = newName, clip = clip }; }

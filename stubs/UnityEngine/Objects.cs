@@ -220,7 +220,6 @@ namespace UnityEngine
 		}
 		public Coroutine StartCoroutine(IEnumerator routine) { return StandIn.StartRoutine(this, routine); }
 		public void Invoke(string methodName, float time) { StandIn.invokes.Add(new StandIn.Timer { owner = this, method = methodName, at = Time.time + time }); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public sealed class Coroutine
