@@ -148,7 +148,7 @@ namespace UnityEngine
 					else { Deactivate(mb); routines.RemoveAll(r => r.owner == mb); }
 				}
 		}
-		// The object and its children; with onlyActive false, children whose own activeSelf is off are left out.
+		// The object and its children; without includeInactive, children whose own activeSelf is off are left out.
 		static List<GameObject> Tree(GameObject go, bool includeInactive)
 		{
 			var list = new List<GameObject> { go };
