@@ -131,7 +131,6 @@ public class DemolitionTests : SceneTest
 	[Fact]
 	public void J37_SlicedPiecesShareTheMassAndWaitAStep()
 	{
-		new GameObject("slicer").AddComponent<TurboSlice>();
 		var wall = Smashable(Vector3.zero, 3);
 		var ball = Box("ball", new Vector3(3, 0, 0), 2);
 		ball.rigidbody.velocity = new Vector3(-3, 0, 0);
@@ -219,7 +218,6 @@ public class DemolitionTests : SceneTest
 	[Fact]
 	public void J38_OverloadedElementsCrushAndLooseOnesSeparate()
 	{
-		new GameObject("slicer").AddComponent<TurboSlice>();
 		new GameObject("collapse").AddComponent<CollapseKitDebug>();
 		var ground = Element(Vector3.zero, 1, true);
 		ground.maximumLoad = 1e9f;

@@ -39,6 +39,8 @@ public class SoundHandler : MonoBehaviour {
 		if(instance == null){
 			instance = this;
 			DontDestroyOnLoad(gameObject);
+			// Music starts as last saved under ChainMusic's key, so both agree after a restart.
+			toggleMusic = PlayerPrefs.GetInt("musicToggle", 1) == 1;
 			musicSource = gameObject.AddComponent<AudioSource>();
 		}else if(instance != this){
 			Destroy(gameObject);
