@@ -54,16 +54,15 @@ public class vp_Activity<V> : vp_Activity
     }
 }
 
-/// <summary>A message the input sends through Try; Tries counts them and Try answers Answer.</summary>
+/// <summary>A message the input sends through Try; Tries counts them and Try answers the default value.</summary>
 public class vp_Message<V>
 {
     public int Tries;
-    public V Answer;
     public Func<V> Try;
 
     public vp_Message()
     {
-        Try = () => { Tries++; return Answer; };
+        Try = () => { Tries++; return default(V); };
     }
 }
 

@@ -32,14 +32,13 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 		public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 	}
 
 	public static class Screen
 	{
 		static readonly Resolution[] all = {
-			new Resolution { width = 800, height = 600, refreshRate = 60 }, new Resolution { width = 1024, height = 768, refreshRate = 60 },
-			new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
+			new Resolution { width = 800, height = 600 }, new Resolution { width = 1024, height = 768 },
+			new Resolution { width = 1280, height = 720 }, new Resolution { width = 1920, height = 1080 } };
 		public static int width { get; private set; } = 1280;
 		public static int height { get; private set; } = 720;
 		public static bool fullScreen { get; set; } = true;
@@ -52,18 +51,15 @@ namespace UnityEngine
 	{
 		internal static Dictionary<string, object> store = new Dictionary<string, object>();
 		public static void DeleteKey(string key) { store.Remove(key); }
-		public static void DeleteAll() { store.Clear(); }
 		public static bool HasKey(string key) { return store.ContainsKey(key); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return store.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { return store.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return store.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
 		public static void SetInt(string key, int value) { store[key] = value; }
 		public static void SetFloat(string key, float value) { store[key] = value; }
 		public static void SetString(string key, string value) { store[key] = value; }
-		public static void Save() { }
 	}
 
 	public static class Application
@@ -93,7 +89,6 @@ namespace UnityEngine
 			return hits.Length > 0;
 		}
 		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return Cast(ray, distance, DefaultRaycastLayers); }
-		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) { return Cast(ray, distance, layerMask); }
 		// Every enabled collider box in the scene that the ray meets within distance, nearest first.
 		static RaycastHit[] Cast(Ray ray, float distance, int layerMask)
 		{
