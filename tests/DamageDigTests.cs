@@ -83,6 +83,7 @@ public class DamageDigTests : SceneTest
 		Assert.True(GameObject.Find("Sound crack").audio.isPlaying);
 		Frames(10);
 		Assert.True(spawner.highlightAoe.activeSelf);
+		Part("door", typeof(BoxCollider));
 
 		spawner.SendMessage("OnSpawn");
 		spawner.SendMessage("OnSpawn");
@@ -133,12 +134,15 @@ public class DamageDigTests : SceneTest
 		Assert.Equal(100, engine.durability);
 		Assert.False(waitingItem);
 		var nearItem = Item("engine", false);
+		nearItem.toFixPartIds = new[] { "engine", "door" };
 		nearItem.collider.enabled = false;
 		nearItem.distanceBased = true;
 		nearItem.transform.position = new Vector3(3, 0, 0);
 		engine.durability = 70;
+		door.durability = 50;
 		Frames(2);
 		Assert.Equal(100, engine.durability);
+		Assert.Equal(50, door.durability);
 		Assert.Equal(100, GameController.minusCash);
 		Assert.True(wrongItem);
 	}
@@ -327,14 +331,15 @@ public class DamageDigTests : SceneTest
 	{
 		var steep = Land(0);
 		steep.angleOfRepose = 89.9f;
+		steep.transform.localScale = new Vector3(1, 2, 1);
 		var loose = Land(3);
 		Frames(1);
 		Assert.Equal(Mathf.PI * 0.04f * 0.2f, steep.Dig(Vector3.zero, 0.2f), 4);
 		Assert.Equal(0, steep.Dig(new Vector3(0, 0, 5), 0.2f));
 		Frames(2);
-		Assert.Equal(-0.08f, Vertex(steep, 220).y, 3);
+		Assert.Equal(-0.04f, Vertex(steep, 220).y, 3);
 		Frames(5);
-		Assert.Equal(-0.2f, Vertex(steep, 220).y, 3);
+		Assert.Equal(-0.1f, Vertex(steep, 220).y, 3);
 		Assert.Equal(0, Vertex(steep, 223).y);
 		Assert.False(steep.enabled);
 		Assert.False(loose.Drop(new Vector3(3.05f, 0, 0.05f), 0.01f));

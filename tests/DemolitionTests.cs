@@ -237,6 +237,21 @@ public class DemolitionTests : SceneTest
 	}
 
 	[Fact]
+	public void J38_AnElementHeldBetweenTwoAnchorsTakesBothLoadsAndDisabledRelationsAreLeftOut()
+	{
+		new GameObject("collapse").AddComponent<CollapseKitController>();
+		var left = Element(new Vector3(-1, 0, 0), 1, true);
+		var middle = Element(Vector3.zero, 20);
+		var right = Element(new Vector3(1, 0, 0), 1, true);
+		left.maximumLoad = right.maximumLoad = 1e9f;
+		var off = Element(new Vector3(0, 1, 0), 1);
+		off.enabled = false;
+		middle.relations = new[] { left, right, off };
+		Assert.True(Await(() => middle == null));
+		Assert.True(left.enabled && right.enabled);
+	}
+
+	[Fact]
 	public void J38_AutoLinkerLinksItsGroupWithinReach()
 	{
 		var self = Element(Vector3.zero, 1).gameObject.AddComponent<CollapseKitAutoLinker>();

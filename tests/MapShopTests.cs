@@ -187,9 +187,12 @@ public class MapShopTests : SceneTest
 		Open("mission1", () =>
 		{
 			Gui();
-			var car = new GameObject("Car").AddComponent<CarPhysics>();
-			car.enabled = false;
-			car.vehicleAsset = loader;
+			foreach (var name in new[] { "Car", "Car2" })
+			{
+				var car = new GameObject(name).AddComponent<CarPhysics>();
+				car.enabled = false;
+				car.vehicleAsset = loader;
+			}
 			engine = Part("Engine");
 			tires = Part("Tires");
 		});

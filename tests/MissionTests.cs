@@ -192,7 +192,7 @@ public class MissionTests : SceneTest
 		var kept = Task("Kept", 1);
 		kept.isBonusObjective = true;
 		kept.bonusCash = 200;
-		Mission(bricks, walls, kept);
+		Mission(walls, bricks, kept);
 		var gui = Object.FindObjectOfType<GuiController>();
 		Frames(1);
 		Assert.Equal("", Line(walls));
@@ -262,6 +262,14 @@ public class MissionTests : SceneTest
 		Frames(11);
 		Assert.True(Shown(gui.failedContainer));
 		Assert.True(gui.blurCamera.activeSelf);
+		foreach (var old in new[] { "Scene", "Objectives" }) Object.Destroy(GameObject.Find(old));
+		Frames(1);
+		var cars = Task("Cars", 4);
+		cars.isReversedFail = cars.isPercentage = true;
+		Mission(cars);
+		Frames(1);
+		ObjectiveController.UpdateTask(cars, 3);
+		Assert.Equal("<color=#ee3d45>Cars<color=orange> 0%</color> </color>", Line(cars));
 	}
 
 	static List<CounterTaskProgresser> counters = new List<CounterTaskProgresser>();
@@ -373,9 +381,9 @@ public class MissionTests : SceneTest
 	public void J18_SummaryRevealsThePayThenCountsTheCash()
 	{
 		StandIn.Scenes["map"] = () => { };
-		Contract(1000);
+		Contract(30);
 		GameController.playerCash = 500;
-		GameController.bonusCash = 100;
+		GameController.bonusCash = 10;
 		GameController.minusCash = 50;
 		var task = Task("Bricks", 1);
 		Mission(task);
@@ -385,7 +393,7 @@ public class MissionTests : SceneTest
 		Frames(10);
 		Assert.True(summary.activated);
 		Frames(1);
-		Assert.Equal("$1000 $100 -$50", summary.amountText.text + " " + summary.bonusCashText.text + " " + summary.costsCashText.text);
+		Assert.Equal("$30 $10 -$50", summary.amountText.text + " " + summary.bonusCashText.text + " " + summary.costsCashText.text);
 		Assert.False(Playing(summary.amountText));
 		Frames(7);
 		Assert.True(Playing(summary.amountText) && !Playing(summary.bonusCashText));
@@ -395,7 +403,7 @@ public class MissionTests : SceneTest
 		Assert.True(Playing(summary.costsCashText));
 		Assert.Equal("$450", summary.playerCashText.text);
 		Frames(60);
-		Assert.Equal("$1550", summary.playerCashText.text);
+		Assert.Equal("$490", summary.playerCashText.text);
 		summary.SendMessage("OnDone");
 		Frames(1);
 		Assert.Equal("map", Application.loadedLevelName);

@@ -221,7 +221,7 @@ public class VehicleTests : SceneTest
 	public void J24_LiftedWheelsBrokenPartsEmptyTankPauseLeavingAndReset()
 	{
 		World();
-		var car = Rig<CarPhysics>(CarPhysics.VehicleTypes.Bulldozer);
+		var car = Rig<CarPhysics>(CarPhysics.VehicleTypes.Bulldozer, setup: (c, t) => c.backupSound = null);
 		var parts = Parts(car);
 		var wheel = car.WColForward[0].transform;
 		wheel.position += new Vector3(0, 5, 0);
@@ -634,5 +634,9 @@ public class VehicleTests : SceneTest
 		Assert.True(dirt.GetAverage() > 0);
 		Assert.Equal(0f, mixer.spillParticle.emissionRate);
 		Assert.Empty(StandIn.Errors);
+		mixer.conreteLoadState = 0;
+		Hold(KeyCode.Mouse0, 6, 0.125f);
+		Assert.Equal(0f, mixer.GetLoadState());
+		Assert.Equal(0f, mixer.spillParticle.emissionRate);
 	}
 }

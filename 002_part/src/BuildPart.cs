@@ -157,8 +157,7 @@ public class BuildPart : MonoBehaviour {
             connectedJoint.autoConfigureConnectedAnchor = false;
 
             connectedJoint.connectedBody = other.rigidbody;
-            // Set works on a copy of the axis struct, so the joint axis itself is left unchanged.
-            connectedJoint.axis.Set(1,1,1);
+            connectedJoint.axis = new Vector3(1,1,1);
             connectedJoint.useSpring = true;
 
             // The hinge pivots at the anchor child's local position, tied to the hook body's

@@ -213,7 +213,7 @@ public class CarPhysics : MonoBehaviour
         }
 
 		// In operating mode the reverse beeper is always silenced.
-		if(hasModes && !isMovingMode)
+		if(hasModes && !isMovingMode && backupSound != null)
 		{
 			backupSound.enabled = false;
 		}
@@ -374,7 +374,7 @@ public class CarPhysics : MonoBehaviour
             col.motorTorque = 0f;
         }
 
-		backupSound.enabled = false;
+		if(backupSound != null) backupSound.enabled = false;
 	}
 
     protected void HandleSteeringWheel()
@@ -479,7 +479,7 @@ public class CarPhysics : MonoBehaviour
                     col.brakeTorque = 115f;
                     col.motorTorque = 0f;
                 }
-                backupSound.enabled = false;
+                if (backupSound != null) backupSound.enabled = false;
                 return;
             }
         }

@@ -85,11 +85,11 @@ public class CollapseKitController : MonoBehaviour
                 for(int k = 0; k < unityElements[i].relations.Length; k++)
                 {
                     var element = unityElements[i].relations[k];
-                    if(element != null)
+                    int indexing;
+                    // Only AllElements receive an index, so a relation to an element that is not
+                    // enabled is left out.
+                    if(element != null && indexingByElement.TryGetValue(element, out indexing))
                     {
-                        // Throws if a relation points at an element that is not enabled, because
-                        // only AllElements receive an index.
-                        var indexing = indexingByElement[element];
                         indicesThisIteration.Add(indexing);
                     }
                 }
@@ -328,11 +328,11 @@ public class CollapseKitController : MonoBehaviour
                     = snap.elasticityCoefficient
                     * (extensionMagnitude + Mathf.Pow(extensionMagnitude, 3));
                 var loadOne = loadMagnitude;
-                // The signs are opposite, so an element's load is the net of its link terms rather
-                // than their total magnitude.
+                // The forces pull the two ends in opposite directions, while an element's load is
+                // the total magnitude of its link terms.
                 var loadTwo = -loadMagnitude;
                 loads[indexOne] += loadOne;
-                loads[indexTwo] += loadTwo;
+                loads[indexTwo] += loadMagnitude;
                 forces[indexOne] += extensionVector.normalized * loadOne;
                 forces[indexTwo] += extensionVector.normalized * loadTwo;
             }

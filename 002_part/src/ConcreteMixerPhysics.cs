@@ -120,8 +120,8 @@ public class ConcreteMixerPhysics : CarPhysics {
         else
             isSpilling = false;
 
-        // Pouring also needs fuel, and fuel drains for every frame spent pouring.
-        if (isSpilling && fuel.durability > 0f)
+        // Pouring also needs fuel and a load left, and fuel drains for every frame spent pouring.
+        if (isSpilling && fuel.durability > 0f && conreteLoadState > 0f)
         {
             nextSpill += Time.deltaTime;
             fuel.DamageOverTime(1f);

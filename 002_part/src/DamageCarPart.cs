@@ -7,8 +7,8 @@ using System.Collections.Generic;
 /// </summary>
 public class DamageCarPart : MonoBehaviour {
 	/// <summary>
-	/// The list is shared by all parts and rebuilt in every Start, so a later part's Start clears
-	/// entries added before it.
+	/// The list is shared by all parts: the first Start makes it, and each Start drops the parts
+	/// destroyed with an earlier scene.
 	/// </summary>
 	public static List<DamageCarPart> damagedParts;
 	public enum VehicleDamageTypes {WheelStop, PartStop};
@@ -106,13 +106,14 @@ public class DamageCarPart : MonoBehaviour {
 			foreach(PartUpgradeAsset p in cp.vehicleAsset.upgrades){
 				if(p.partStringId == this.partId && p.IsPurchased()){
 					// A purchased upgrade triples durability, e.g. 100 becomes 300, and matching
-					// any vehicle in the scene is enough.
-					startDurability = durability * 3f;
-					durability = startDurability;
+					// any vehicle in the scene is enough; more matches triple it only once.
+					durability = startDurability * 3f;
 				}
 			}
 		}
-		damagedParts = new List<DamageCarPart>();
+		startDurability = durability;
+		if(damagedParts == null) damagedParts = new List<DamageCarPart>();
+		damagedParts.RemoveAll(part => part == null);
 		wheelCollider = GetComponent(typeof(WheelCollider)) as WheelCollider;
 		if(wheelCollider != null){
 			// The default target position is saved so it can be restored after a repair.

@@ -184,10 +184,10 @@ public class DiggableDirtBin : MonoBehaviour, IDiggable {
         }
 
         mesh.vertices = vertices;
-        mesh.tangents = tangents;
         mesh.RecalculateNormals();
         mesh.RecalculateBounds();
         TangentSolver.Solve(vertices, mesh.normals, coords, triangles, tangents);
+        mesh.tangents = tangents;
         // Passing false keeps the mesh readable, so later frames can keep writing vertices.
         mesh.UploadMeshData(false);
     }

@@ -244,7 +244,8 @@ public class DiggableLandController : MonoBehaviour, IDiggable
         {
             Duration = StandardDuration,
             RelevantVertices = relevantIndices.ToArray(),
-            DeltaVertical = - averageVerticalDeltaRequired,
+            // The world depth in the land's local space, where the vertices move.
+            DeltaVertical = transform.worldToLocalMatrix.MultiplyVector(-Vector3.up * averageVerticalDeltaRequired).y,
         };
 
         // The volume estimates a cylinder from the average depth: radius 0.2 and depth 0.1 give
@@ -282,7 +283,7 @@ public class DiggableLandController : MonoBehaviour, IDiggable
         {
             Duration = StandardDuration,
             RelevantVertices = relevantIndices.ToArray(),
-            DeltaVertical = quantity / (Mathf.PI * radiusSquared),
+            DeltaVertical = transform.worldToLocalMatrix.MultiplyVector(Vector3.up * quantity / (Mathf.PI * radiusSquared)).y,
         };
         if(transformation.RelevantVertices.Length > 0)
         {

@@ -8,9 +8,10 @@ public class DisableRandomChildren : MonoBehaviour {
 	public int numberOfLeftActive = 1;
 
 	void Awake () {
-		int n = this.gameObject.transform.childCount;
-		// This cap stops the loop when too few active children remain, for example when some start
-		// inactive.
+		// Only the children that are active count.
+		int n = 0;
+		for(int i = 0; i < this.gameObject.transform.childCount; i++) if(this.gameObject.transform.GetChild(i).gameObject.activeSelf) n++;
+		// This cap stops the loop should the random picks keep missing the active children.
 		int loopCheck = 10000;
 		while(n > numberOfLeftActive){
 			int r = Random.Range(0, this.gameObject.transform.childCount);

@@ -462,7 +462,7 @@ public class ExcavatorPhysics : CarPhysics
 				Debug.DrawRay (digCastSpot.transform.position, -Vector3.up, new Color (0, 0, 1));
 
 				Ray ray = new Ray (digCastSpot.transform.position, -digCastSpot.transform.forward);
-				Ray ray2 = new Ray (digCastSpot.transform.position, -(digCastSpot.transform.right - digCastSpot.transform.up));
+				Ray ray2 = new Ray (digCastSpot.transform.position, -digCastSpot.transform.forward - digCastSpot.transform.up);
 				Ray ray3 = new Ray (digCastSpot.transform.position, -Vector3.up);
 				RaycastHit hit = new RaycastHit ();
 				RaycastHit obstacleHit = new RaycastHit ();

@@ -14,6 +14,7 @@ public class FixDamagePart : MonoBehaviour {
 	public bool distanceBased = false;
 	public float distance = 4f;
 	List<DamageCarPart> partsList;
+	bool isUsed = false;
 	
 	// Use this for initialization
 	void Start () {
@@ -47,8 +48,9 @@ public class FixDamagePart : MonoBehaviour {
 	
     private void Fix(DamageCarPart carPart) {
         // With requiresZeroDurability set, only fully broken parts (durability at or below 0)
-        // qualify.
-        if ((requiresZeroDurability && carPart.durability <= 0) || !requiresZeroDurability) {
+        // qualify. The item is used up by its first fix.
+        if (!isUsed && ((requiresZeroDurability && carPart.durability <= 0) || !requiresZeroDurability)) {
+			isUsed = true;
 			CustomFpsController.RemoveFromHand();
 
 			Destroy(gameObject);

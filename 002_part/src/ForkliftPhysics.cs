@@ -35,12 +35,10 @@ public class ForkliftPhysics : CarPhysics {
 
 		void HandleRailedLift ()
 		{
-				if (null == railedLiftDamagePart) {
+				if (null == railedLiftDamagePart && null != railedLift) {
 						railedLiftDamagePart = railedLift.GetComponent<DamageCarPart> ();
 				}
 
-				// railedLiftDamagePart is looked up through railedLift before the null check on
-				// railedLift.
 				if (null == railedLift || railedLiftDamagePart.durability <= 0 || fuel.durability <= 0)
 						return;
 

@@ -211,11 +211,14 @@ public class GameController :MonoBehaviour {
 		PlayerPrefs.DeleteKey(GetProfileNameKey(id));
 		PlayerPrefs.DeleteKey(GetProfileAvatarKey(id));
 		PlayerPrefs.DeleteKey(GetPlayerCashKey(id));
+		PlayerPrefs.DeleteKey(GetPlayerMapPositionXKey(id));
+		PlayerPrefs.DeleteKey(GetPlayerMapPositionZKey(id));
 
-		// Contract, vehicle and tutorial keys are cleared only for ids 0 to 999. Keys with higher
-		// ids stay behind.
+		// Contract, contract date, vehicle and tutorial keys are cleared only for ids 0 to 999.
+		// Keys with higher ids stay behind.
 		for(int i=0;i<1000;i++) {
 			PlayerPrefs.DeleteKey(GetContractKey(id,i));
+			PlayerPrefs.DeleteKey(GetContractDateKey(id,i));
 			PlayerPrefs.DeleteKey(GetVehicleKey(id,i));
 			PlayerPrefs.DeleteKey(GetTutorialKey(id,i));
 		}
@@ -331,9 +334,7 @@ public class GameController :MonoBehaviour {
 
 	//save contract start date
 	public static void SaveContractDate(int contractId, string date) {
-		// This writes under the contract progress key, not the date key, so GetContractState then
-		// reads it as an int.
-		PlayerPrefs.SetString(GetContractKey(selectedProfileId,contractId),date);
+		PlayerPrefs.SetString(GetContractDateKey(selectedProfileId,contractId),date);
 	}
 
 	//Level Finished

@@ -107,7 +107,8 @@ public class InteractiveCamera : MonoBehaviour {
 			
 			RefreshButtonList();
 			
-			if(buttonList.Count>0) {
+			// With no button at row 0, column 0 nothing is selected, and the stick does nothing.
+			if(buttonList.Count>0 && selectedObjectKeyboard!=null) {
 				//top down
 				if(!analogWasDown && cInput.GetAxis("VerticalFPS") < -0.2f) {
 					analogWasDown=true;

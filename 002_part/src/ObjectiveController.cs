@@ -228,10 +228,12 @@ public class ObjectiveController : MonoBehaviour
         bool completedAllTasks = true;
         foreach (TaskProgress progress in tasksProgress)
         {
-            // A task whose required task is unfinished shows no text and does not hold back
-            // completion.
+            // A task whose required task is unfinished shows no text; unless it is a bonus, it holds
+            // back completion, even when the required task is done later in this pass.
             if (progress.neededTaskProgress != null && !progress.neededTaskProgress.isDone)
             {
+                if (!progress.task.isBonusObjective)
+                    completedAllTasks = false;
                 progress.textMesh.text = string.Empty;
                 continue;
             }
@@ -313,10 +315,11 @@ public class ObjectiveController : MonoBehaviour
             else
             {
                 // Reversed fail tasks count down: done - amount + 1 out of startDelta. Example:
-                // amount 3, startDelta 8 and done 6 show 4 / 8, or 50%.
+                // amount 3, startDelta 8 and done 6 show 4 / 8, or 50%. A startDelta of 0 counts
+                // as 1.
                 if (progress.task.isPercentage)
                 {
-                    progress.textMesh.text = progress.task.description.Text + "<color=orange> " + ((progress.done - progress.task.amount + 1) * 100) / progress.startDelta + "%</color> ";
+                    progress.textMesh.text = progress.task.description.Text + "<color=orange> " + ((progress.done - progress.task.amount + 1) * 100) / (progress.startDelta != 0 ? progress.startDelta : 1) + "%</color> ";
                 }
                 else
                 {

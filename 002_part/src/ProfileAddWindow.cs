@@ -81,12 +81,12 @@ public class ProfileAddWindow : GuiWindow
             }
             else
             {
-                // Every character typed this frame is appended while the name is under 12
-                // characters.
+                // Every character typed this frame, but for control characters such as the
+                // return, is appended while the name is under 12 characters.
                 char[] keystrokesArray = Input.inputString.ToCharArray();
                 foreach (char c in keystrokesArray)
                 {
-                    if (tempProfileName.Length < 12)
+                    if (tempProfileName.Length < 12 && !char.IsControl(c))
                     {
                         string sc = c + string.Empty;
                         tempProfileName += sc;

@@ -20,7 +20,7 @@ public class PrototypeHoldator : MonoBehaviour
 	
 		if (other.rigidbody != null && !inTheShovel.Contains(other.transform.gameObject))
 		{
-			if(!other.GetComponent<DeliveryObject>().takenByHoldator)
+			if(other.GetComponent<DeliveryObject>() == null || !other.GetComponent<DeliveryObject>().takenByHoldator)
 			{
 				return;
 			}

@@ -121,9 +121,9 @@ public class SummaryWindow : GuiWindow
 				SoundHandler.PlaySound(soundEffectClick);
 				yield return new WaitForSeconds(0.01f);
 				
-				// Integer step of one fiftieth of the total. For example, 1230 gives a step of 24
-				// and 52 ticks, ending at -18, which Update clamps to 0.
-				pendingPay -= (GameController.currentMission.payment + GameController.bonusCash) / 50;
+				// Integer step of one fiftieth of the total, at least 1. For example, 1230 gives a
+				// step of 24 and 52 ticks, ending at -18, which Update clamps to 0.
+				pendingPay -= Mathf.Max(1, (GameController.currentMission.payment + GameController.bonusCash) / 50);
 			}
 		}
 	}
