@@ -1,4 +1,4 @@
-// Menu jobs: profiles (J2), main menu by mouse (J3) and by keys (J4), cheat console (J14). The menu scene is
+// The menus: profiles, main menu by mouse and by keys, cheat console. The menu scene is
 // seen by an orthographic camera whose world x/y are the screen's pixels; hidden windows sit at y 1000.
 using System.Reflection;
 using UnityEngine;

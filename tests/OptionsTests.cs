@@ -1,4 +1,4 @@
-// Options, languages and key bindings (J5, J6, J8): the options window as the menu scene holds it, clicked
+// Options, languages and key bindings: the options window as the menu scene holds it, clicked
 // through the GUI camera's ray.
 using System;
 using UnityEngine;

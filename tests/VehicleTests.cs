@@ -1,4 +1,4 @@
-// The player on foot and the vehicles (J23-J31): each test builds the GameController (key bindings), a plain
+// The player on foot and the vehicles: each test builds the GameController (key bindings), a plain
 // GuiController (notices), the ground and one vehicle rig, then drives it through the bound keys.
 using System;
 using UnityEngine;
@@ -117,7 +117,7 @@ public class VehicleTests : SceneTest
 		StandIn.SetKey(key, false);
 	}
 
-	// J23: the player on foot
+	// the player on foot
 
 	static CustomFpsController Player()
 	{
@@ -191,7 +191,7 @@ public class VehicleTests : SceneTest
 		Assert.False(input.enabled);
 	}
 
-	// J24: driving
+	// driving
 
 	[Fact]
 	public void J24_DrivingTorqueSteeringBrakesBeeperCameraAndGauges()
@@ -262,7 +262,7 @@ public class VehicleTests : SceneTest
 		Assert.False(car.vehicleCamera.gameObject.activeSelf || car.worker.activeSelf);
 	}
 
-	// J25: truck
+	// truck
 
 	static void Truck(TruckPhysics truck, Transform t)
 	{
@@ -319,7 +319,7 @@ public class VehicleTests : SceneTest
 		Assert.False(truck.truckFullnessBack.renderer.enabled);
 	}
 
-	// J26: forklift
+	// forklift
 
 	[Fact]
 	public void J26_ForkliftLiftsWithinItsRangeAndTiltsTheArm()
@@ -352,7 +352,7 @@ public class VehicleTests : SceneTest
 		Assert.Equal(0f, lift.engineParticles.emissionRate);
 	}
 
-	// J27: crane
+	// crane
 
 	static HingeJoint Hinge(string name, Transform t) { return Child(name, t, 0, 3, 0, typeof(HingeJoint)).GetComponent<HingeJoint>(); }
 
@@ -420,7 +420,7 @@ public class VehicleTests : SceneTest
 		Assert.Null(crane.GetComponent<FixedJoint>());
 	}
 
-	// J28: excavator
+	// excavator
 
 	static ParticleSystem Particles(string name, Transform t) { return Child(name, t, 0, 3, 0, typeof(ParticleSystem)).GetComponent<ParticleSystem>(); }
 
@@ -482,7 +482,7 @@ public class VehicleTests : SceneTest
 		Assert.Equal(0f, digger.WColLeft[0].motorTorque + digger.WColLeft[0].brakeTorque);
 	}
 
-	// J29: crawler crane
+	// crawler crane
 
 	[Fact]
 	public void J29_CrawlerCraneDrivesThenTurnsLiftsAndWindsItsRope()
@@ -525,7 +525,7 @@ public class VehicleTests : SceneTest
 		Assert.True(crawler.isMovingMode);
 	}
 
-	// J30: front loader
+	// front loader
 
 	[Fact]
 	public void J30_FrontLoaderSteersItsFrontPartWorksArmAndShovelAndSpikesBreakThings()
@@ -587,7 +587,7 @@ public class VehicleTests : SceneTest
 		Assert.Equal(0f, loader.bulldozerPartFrontJoint.motor.targetVelocity);
 	}
 
-	// J31: concrete mixer
+	// concrete mixer
 
 	[Fact]
 	public void J31_ConcreteMixerDrivesSwingsItsArmsAndPoursConcrete()
