@@ -137,11 +137,11 @@ public class GameController :MonoBehaviour {
 		PlayerPrefs.SetFloat(GetPlayerMapPositionZKey(selectedProfileId),newPos.z);
 	}
 	//Language
-	public static void LoadPreferredLanguage(string defaultL) {
+	public static void LoadPreferredLanguage(string defaultLanguage) {
 		if(PlayerPrefs.HasKey("PreferredLanguage")){
-			SoLocalization.PreferredLanguage = (string)PlayerPrefs.GetString("PreferredLanguage");
+			SoLocalization.PreferredLanguage = PlayerPrefs.GetString("PreferredLanguage");
 		}else{
-			SoLocalization.PreferredLanguage = defaultL;
+			SoLocalization.PreferredLanguage = defaultLanguage;
 		}
 	}
 	public static void SavePreferredLanguage() {

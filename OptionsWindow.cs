@@ -50,7 +50,6 @@ public class OptionsWindow : GuiWindow
 			GameController.LoadPreferredLanguage(languageToLoad);
 			Debug.Log(SoLocalization.PreferredLanguage + " Load");
 			
-			int langAmount = SoLocalizationText.AllLanguages.Length;
 			languagesList = SoLocalizationText.AllLanguages;
 			
 			// If the preferred language is not in the list, currentLangIndex stays 0 and the label
@@ -65,8 +64,8 @@ public class OptionsWindow : GuiWindow
 			}
 
 
-            LocalizedStringOnAwake[] texti = FindObjectsOfType<LocalizedStringOnAwake>();
-		    foreach (LocalizedStringOnAwake text in texti)
+            LocalizedStringOnAwake[] localizedTexts = FindObjectsOfType<LocalizedStringOnAwake>();
+		    foreach (LocalizedStringOnAwake text in localizedTexts)
 		    {
 		        text.RefreshText();
 		    }
@@ -153,8 +152,8 @@ public class OptionsWindow : GuiWindow
 		SoLocalization.PreferredLanguage = languagesList[currentLangIndex];
 		languageTextMesh.text = SoLocalization.PreferredLanguage;
 
-        LocalizedStringOnAwake[] textss = FindObjectsOfType<LocalizedStringOnAwake>();
-        foreach (LocalizedStringOnAwake text in textss)
+        LocalizedStringOnAwake[] localizedTexts = FindObjectsOfType<LocalizedStringOnAwake>();
+        foreach (LocalizedStringOnAwake text in localizedTexts)
         {
             text.RefreshText();
         }

@@ -107,7 +107,7 @@ public class PostProcessingCamera : MonoBehaviour {
     T CopyComponent<T>(T original, GameObject destination) where T : Component
     {
         System.Type type = original.GetType();
-        var dst = destination.AddComponent(type) as Component;
+        var dst = destination.AddComponent(type);
         var fields = type.GetFields();
         foreach (var field in fields)
         {

@@ -88,8 +88,7 @@ public class ProfileAddWindow : GuiWindow
                 {
                     if (tempProfileName.Length < 12 && !char.IsControl(c))
                     {
-                        string sc = c + string.Empty;
-                        tempProfileName += sc;
+                        tempProfileName += c;
                     }
                 }
             }
