@@ -34,11 +34,11 @@ public class BuildPartSpot : MonoBehaviour {
 
                     //counteract spinning
 
-                    Vector3 tqv = new Vector3(0.0f, 1.0f, 0.0f) * angleDiff * 0.9f * Time.deltaTime;
+                    Vector3 yawCorrection = new Vector3(0.0f, 1.0f, 0.0f) * angleDiff * 0.9f * Time.deltaTime;
                     // Subtracting the current angular velocity cancels the existing spin before
                     // the corrective yaw is added.
-                    Vector3 tqv1 = tqv - relatedBuildPart.rigidbody.angularVelocity;
-                    relatedBuildPart.rigidbody.AddTorque(tqv1, ForceMode.VelocityChange);
+                    Vector3 spinChange = yawCorrection - relatedBuildPart.rigidbody.angularVelocity;
+                    relatedBuildPart.rigidbody.AddTorque(spinChange, ForceMode.VelocityChange);
 
                     // Planting needs a distance under about 1.26 units (1.6 squared).
                     if((relatedBuildPart.transform.position - transform.position).sqrMagnitude < 1.6f) {

@@ -301,19 +301,19 @@ public class CarPhysics : MonoBehaviour
 		if(isPlayerControlled) {
 	        speedModifier = 1;
 	        float acc = 0;
-	        float str = 0;
+	        float steer = 0;
 	        acc = cInput.GetAxis("Vertical");
 
 	        // Only trucks and forklifts steer, and only trucks, bulldozers and forklifts are
 	        // driven here; other types must drive themselves in subclasses.
 	        if (vehicleType == VehicleTypes.Truck || vehicleType == VehicleTypes.Forklift)
 	        {
-	            str = cInput.GetAxis("Horizontal");
+	            steer = cInput.GetAxis("Horizontal");
 	        }
 	        
 	        if (vehicleType == VehicleTypes.Truck || vehicleType == VehicleTypes.Bulldozer || vehicleType == VehicleTypes.Forklift)
 	        {
-	            CarMove(acc, str);
+	            CarMove(acc, steer);
                 HandleSteeringWheel();
 	        }
 

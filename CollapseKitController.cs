@@ -75,13 +75,13 @@ public class CollapseKitController : MonoBehaviour
             {
                 indexingByElement[unityElements[i]] = i;
             }
-            var indexingByElementByElementIndex = snap.relationsByElementIndex
-                                                = new int[elementSnapshots.Length][];
+            var relationsByIndex = snap.relationsByElementIndex
+                                 = new int[elementSnapshots.Length][];
             var indicesThisIteration = new List<int>();
             for(int i = 0; i < count; i++)
             {
                 indicesThisIteration.Clear();
-                indexingByElementByElementIndex[i] = new int[unityElements[i].relations.Length];
+                relationsByIndex[i] = new int[unityElements[i].relations.Length];
                 for(int k = 0; k < unityElements[i].relations.Length; k++)
                 {
                     var element = unityElements[i].relations[k];
@@ -93,7 +93,7 @@ public class CollapseKitController : MonoBehaviour
                         indicesThisIteration.Add(indexing);
                     }
                 }
-                indexingByElementByElementIndex[i] = indicesThisIteration.ToArray();
+                relationsByIndex[i] = indicesThisIteration.ToArray();
             }
 
             jobState = new JobState(snap);
@@ -289,10 +289,10 @@ public class CollapseKitController : MonoBehaviour
         Vector3[] forces = new Vector3[elementCount];
         float[] loads = new float[elementCount];
 
-        var expandedSet = new HashSet<int>();
+        var separationSet = new HashSet<int>();
         var frontierSet = new HashSet<int>();
         var frontierQueue = new Queue<int>();
-        var unexpandedSet = new HashSet<int>();
+        var groupSet = new HashSet<int>();
 
         // Time advances by fixedDeltaTime, so a zero step would never end this loop; it also does
         // not check IsLive.
@@ -367,8 +367,8 @@ public class CollapseKitController : MonoBehaviour
             }
 
             // Flood fills every connected group; groups with no locked element collect in
-            // expandedSet for separation.
-            expandedSet.Clear();
+            // separationSet for separation.
+            separationSet.Clear();
             frontierSet.Clear();
             for(int indexing = 0; indexing < elementCount; indexing++)
             {
@@ -378,7 +378,7 @@ public class CollapseKitController : MonoBehaviour
             {
                 // Gather the new connected group.
                 frontierQueue.Clear();
-                unexpandedSet.Clear();
+                groupSet.Clear();
 
                 // Get some random frontier element.
                 int someOne = 0;
@@ -390,7 +390,7 @@ public class CollapseKitController : MonoBehaviour
                     break;
                 }
                 frontierQueue.Enqueue(someOne);
-                unexpandedSet.Add(someOne);
+                groupSet.Add(someOne);
 
                 while(frontierQueue.Count > 0 && state.IsLive)
                 {
@@ -400,33 +400,33 @@ public class CollapseKitController : MonoBehaviour
                     foreach(Pairing pairing in pairings)
                     {
                         if(pairing.indexOne == elementIndexing
-                        && !unexpandedSet.Contains(pairing.indexTwo))
+                        && !groupSet.Contains(pairing.indexTwo))
                         {
                             frontierQueue.Enqueue(pairing.indexTwo);
-                            unexpandedSet.Add(pairing.indexTwo);
+                            groupSet.Add(pairing.indexTwo);
                         }
                         if(pairing.indexTwo == elementIndexing
-                        && !unexpandedSet.Contains(pairing.indexOne))
+                        && !groupSet.Contains(pairing.indexOne))
                         {
                             frontierQueue.Enqueue(pairing.indexOne);
-                            unexpandedSet.Add(pairing.indexOne);
+                            groupSet.Add(pairing.indexOne);
                         }
                     }
                 }
 
-                bool needsSeparation = false;
-                foreach(int indexing in unexpandedSet)
+                bool isAnchored = false;
+                foreach(int indexing in groupSet)
                 {
-                    needsSeparation |= snap.elementSnapshots[indexing].Locked;
+                    isAnchored |= snap.elementSnapshots[indexing].Locked;
                 }
-                if(!needsSeparation)
+                if(!isAnchored)
                 {
-                    expandedSet.UnionWith(unexpandedSet);
+                    separationSet.UnionWith(groupSet);
                 }
 
                 // Every element visited is removed from the frontier, so each group is filled once
                 // per step.
-                frontierSet.ExceptWith(unexpandedSet);
+                frontierSet.ExceptWith(groupSet);
                 
                 if(multithreaded)
                 {
@@ -436,7 +436,7 @@ public class CollapseKitController : MonoBehaviour
 
             lock(state.SeparationQueue)
             {
-                state.SeparationQueue.UnionWith(expandedSet);
+                state.SeparationQueue.UnionWith(separationSet);
             }
             
             // Naive fluid drag:

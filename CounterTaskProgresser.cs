@@ -28,7 +28,7 @@ public class CounterTaskProgresser : MonoBehaviour {
 	public float startAverage;
 	
 	private float timeSinceStart;
-	private float lastTimeUpdate = 60;
+	private float nextTimeUpdate = 60;
 	
 	void Start () {
 		
@@ -63,7 +63,7 @@ public class CounterTaskProgresser : MonoBehaviour {
 			
 			for(int i=0;i<objectsInside.Count;i++){
 				// An object counts as gone only if it intersects none of this zone's colliders.
-				bool inside = true;
+				bool hasLeft = true;
 				if(objectsInside[i] == null){
 					hasChanged = true;
 					// Removing here shifts the next element into index i, which the loop then
@@ -73,11 +73,11 @@ public class CounterTaskProgresser : MonoBehaviour {
 					for(int c=0;c<colliders.Length;c++){
 						if(objectsInside[i].collider != null){
 							if(colliders[c].bounds.Intersects(objectsInside[i].collider.bounds)){
-								inside = false;
+								hasLeft = false;
 							}
 						}
 					}
-					if(inside){
+					if(hasLeft){
 						objectsToRemove.Add(objectsInside[i]);
 					}
 				}
@@ -97,8 +97,8 @@ public class CounterTaskProgresser : MonoBehaviour {
 				timeSinceStart+=Time.deltaTime;
 				// This reports once per whole minute: the first report is at 60 seconds with 1,
 				// the next at 120 seconds with 2.
-				if(lastTimeUpdate < timeSinceStart){
-					lastTimeUpdate += 60;
+				if(nextTimeUpdate < timeSinceStart){
+					nextTimeUpdate += 60;
 					RequestUpdateInTasks((int)(timeSinceStart/60));
 				}
 			}
@@ -149,10 +149,10 @@ public class CounterTaskProgresser : MonoBehaviour {
 	}
 	
 	void OnTriggerEnter(Collider other){
-		DeliveryObject isDeliveryObject = other.GetComponent<DeliveryObject>();
+		DeliveryObject deliveryObject = other.GetComponent<DeliveryObject>();
 		// Only objects with the matching delivery name count, and each counts once.
-		if(isDeliveryObject != null && isDeliveryObject.deliveryName == requiredDeliveryName && !objectsInside.Contains(isDeliveryObject)){
-			objectsInside.Add(isDeliveryObject);
+		if(deliveryObject != null && deliveryObject.deliveryName == requiredDeliveryName && !objectsInside.Contains(deliveryObject)){
+			objectsInside.Add(deliveryObject);
 			RequestUpdateInTasks(objectsInside.Count);
 		}
 	}

@@ -63,10 +63,10 @@ public class CranePhysics : CarPhysics
         arm2Limits = craneArmJoint.limits;
 
         lastCraneArmJointAngle = craneArmJoint.angle;
-        JointLimits cralimit = new JointLimits();
-        cralimit.min = lastCraneArmJointAngle;
-        cralimit.max = lastCraneArmJointAngle;
-        craneArmJoint.limits = cralimit;
+        JointLimits pinnedLimits = new JointLimits();
+        pinnedLimits.min = lastCraneArmJointAngle;
+        pinnedLimits.max = lastCraneArmJointAngle;
+        craneArmJoint.limits = pinnedLimits;
 
     }
 
@@ -80,10 +80,10 @@ public class CranePhysics : CarPhysics
 
         lastCraneArmJointAngle = craneArmJoint.angle;
 
-        JointLimits cralimit = new JointLimits();
-        cralimit.min = lastCraneArmJointAngle;
-        cralimit.max = lastCraneArmJointAngle;
-        craneArmJoint.limits = cralimit;
+        JointLimits pinnedLimits = new JointLimits();
+        pinnedLimits.min = lastCraneArmJointAngle;
+        pinnedLimits.max = lastCraneArmJointAngle;
+        craneArmJoint.limits = pinnedLimits;
     }
 
     public override void VehicleLogicUpdate()
@@ -92,12 +92,12 @@ public class CranePhysics : CarPhysics
 
         // Distance from the vertical arm to the stretch joint; the two fake sections sit at one
         // half and one quarter of it.
-        float rr = Mathf.Abs((craneStrechArmJoint.transform.position - craneVerticalArmJoint.transform.position).magnitude);
+        float armReach = Mathf.Abs((craneStrechArmJoint.transform.position - craneVerticalArmJoint.transform.position).magnitude);
 
-        // For example, with rr = 8 the fake sections go to local x = -4 and -2, so they follow the
-        // telescope visually.
-        fakeCraneStrechArmJoint2.transform.localPosition = new Vector3(-rr * 2f / 4f, fakeCraneStrechArmJoint2.transform.localPosition.y, fakeCraneStrechArmJoint2.transform.localPosition.z);
-        fakeCraneStrechArmJoint3.transform.localPosition = new Vector3(-rr * 1f / 4f, fakeCraneStrechArmJoint3.transform.localPosition.y, fakeCraneStrechArmJoint3.transform.localPosition.z);
+        // For example, with armReach = 8 the fake sections go to local x = -4 and -2, so they
+        // follow the telescope visually.
+        fakeCraneStrechArmJoint2.transform.localPosition = new Vector3(-armReach * 2f / 4f, fakeCraneStrechArmJoint2.transform.localPosition.y, fakeCraneStrechArmJoint2.transform.localPosition.z);
+        fakeCraneStrechArmJoint3.transform.localPosition = new Vector3(-armReach * 1f / 4f, fakeCraneStrechArmJoint3.transform.localPosition.y, fakeCraneStrechArmJoint3.transform.localPosition.z);
 
         base.VehicleLogicUpdate();
         if (isPlayerControlled && !GameController.isPaused && GameController.state == GameController.States.Playing)

@@ -181,9 +181,9 @@ public class CrawlerPhysics : CarPhysics
     private void HandleCrawlerMove()
     {
 
-        float torqueDirR = 0.0f;
+        float leverAngleR = 0.0f;
 
-        float torqueDirL = 0.0f;
+        float leverAngleL = 0.0f;
 
         leftForward = false;
         rightForward = false;
@@ -288,7 +288,7 @@ public class CrawlerPhysics : CarPhysics
         if (leftForward)
         {
             // The ±12 values are only lever tilt angles and do not affect wheel torque.
-            torqueDirL = 12;
+            leverAngleL = 12;
             leftCrawlerTrackDamagePart.DamageOverTime(0.5f);
             rightCrawlerTrackDamagePart.DamageOverTime(0.5f);
 
@@ -305,7 +305,7 @@ public class CrawlerPhysics : CarPhysics
             leftCrawlerTrackDamagePart.DamageOverTime(0.5f);
             rightCrawlerTrackDamagePart.DamageOverTime(0.5f);
 
-            torqueDirL = -12;
+            leverAngleL = -12;
         }
         if (rightForward)
         {
@@ -316,7 +316,7 @@ public class CrawlerPhysics : CarPhysics
             leftCrawlerTrackDamagePart.DamageRandom(34f);
             rightCrawlerTrackDamagePart.DamageRandom(34f);
 
-            torqueDirR = 12;
+            leverAngleR = 12;
         }
         if (rightBack)
         {
@@ -327,7 +327,7 @@ public class CrawlerPhysics : CarPhysics
             leftCrawlerTrackDamagePart.DamageRandom(34f);
             rightCrawlerTrackDamagePart.DamageRandom(34f);
 
-            torqueDirR = -12;
+            leverAngleR = -12;
         }
 
 
@@ -347,7 +347,7 @@ public class CrawlerPhysics : CarPhysics
         // A side with no active direction gets zero torque even if its value was set.
         if (!rightForward && !rightBack)
         {
-            torqueDirR = 0;
+            leverAngleR = 0;
             
             foreach (WheelCollider col in WColRight)
             {
@@ -357,7 +357,7 @@ public class CrawlerPhysics : CarPhysics
         }
         if (!leftForward && !leftBack)
         {
-            torqueDirL = 0;
+            leverAngleL = 0;
             foreach (WheelCollider col in WColLeft)
             {
                 col.brakeTorque = 0;
@@ -366,8 +366,8 @@ public class CrawlerPhysics : CarPhysics
         }
 
         // Levers ease toward their target tilt over about half a second.
-        curRR = Mathf.SmoothDamp(curRR, torqueDirR, ref rVel, 0.5f);
-        curLR = Mathf.SmoothDamp(curLR, torqueDirL, ref lVel, 0.5f);
+        curRR = Mathf.SmoothDamp(curRR, leverAngleR, ref rVel, 0.5f);
+        curLR = Mathf.SmoothDamp(curLR, leverAngleL, ref lVel, 0.5f);
 
         excavatorRightLever.transform.localEulerAngles = new Vector3(curRR, 0f, 0f);
         excavatorLeftLever.transform.localEulerAngles = new Vector3(curLR, 0f, 0f);

@@ -20,7 +20,7 @@ public class DamageCarPart : MonoBehaviour {
 	private List<GameObject> damageMeshes;
 	private WheelCollider wheelCollider;
 	private float colliderSize;
-	private float suspensionDistance;
+	private float defaultSuspensionTarget;
 	
 	public string partId = string.Empty;
 	public float durability = 100f;
@@ -41,10 +41,10 @@ public class DamageCarPart : MonoBehaviour {
 		GuiController.ShowRepairBar(this);
 	}
 	
-	public void WrenchFix(float damage){
+	public void WrenchFix(float amount){
 		if(fixableByWrench && durability < startDurability){
 			SoundHandler.PlaySound(fixSound);
-			durability += damage;
+			durability += amount;
 			GuiController.ShowRepairBar(this);
 			// The result is capped at full durability, e.g. with 290 of 300 and a fix of 20 it
 			// becomes 300 and the done notice shows.
@@ -74,9 +74,9 @@ public class DamageCarPart : MonoBehaviour {
 	public void DamageRandom(float damage){
 		// Rolls at most once every 2 seconds with about a 1% chance to hit.
 		if(nextDamageRandomTime < Time.time){
-			float tP = Random.Range(0f,1f);
+			float roll = Random.Range(0f,1f);
 			nextDamageRandomTime = Time.time + 2;
-			if(tP > 0.99f){
+			if(roll > 0.99f){
 				durability -= damage;
 				if(durability < 0){
 					durability = 0;
@@ -117,7 +117,7 @@ public class DamageCarPart : MonoBehaviour {
 		wheelCollider = GetComponent(typeof(WheelCollider)) as WheelCollider;
 		if(wheelCollider != null){
 			// The default target position is saved so it can be restored after a repair.
-			suspensionDistance = wheelCollider.suspensionSpring.targetPosition;
+			defaultSuspensionTarget = wheelCollider.suspensionSpring.targetPosition;
 		}
 		lastDurability = durability;
 		MeshFilter[] meshes = GetComponentsInChildren<MeshFilter>();
@@ -196,7 +196,7 @@ public class DamageCarPart : MonoBehaviour {
 					wheelCollider.suspensionSpring = t;
 				} else {
 					JointSpring t = wheelCollider.suspensionSpring;
-					t.targetPosition = suspensionDistance;
+					t.targetPosition = defaultSuspensionTarget;
 					wheelCollider.suspensionSpring = t;
 				}
 			}

@@ -207,7 +207,7 @@ public class DiggableDirtBin : MonoBehaviour, IDiggable {
                     vertices[vertexIndex].y = Mathf.Max(0.0f, vertices[vertexIndex].y + totalTransformation);
                 }
             }
-            liveTransformations.RemoveWhere(transfomation => transfomation.TimeElapsed > transfomation.Duration);
+            liveTransformations.RemoveWhere(transformation => transformation.TimeElapsed > transformation.Duration);
 
             float AngleOfReposeAsRadians = Mathf.Deg2Rad * AngleOfRepose;
             // tan of the angle. 34 degrees gives a max slope of about 0.675.
@@ -316,18 +316,18 @@ public class DiggableDirtBin : MonoBehaviour, IDiggable {
         if (ShowDebugFrame && Application.isEditor)
         {
             float
-                posXHeight = 1,
-                poxZHeight = 1,
                 negXHeight = 1,
-                negZHeight = 1;
+                negZHeight = 1,
+                posXHeight = 1,
+                posZHeight = 1;
             // Outside play mode RimStates is empty, so the frame is drawn with every wall at
             // height 1. The x = -1 wall uses the NegativeX state.
             if (Application.isPlaying)
             {
-                posXHeight = RimStates[RimIdentification.NegativeX] ? 1 : 0;
-                poxZHeight = RimStates[RimIdentification.NegativeZ] ? 1 : 0;
-                negXHeight = RimStates[RimIdentification.PositiveX] ? 1 : 0;
-                negZHeight = RimStates[RimIdentification.PositiveZ] ? 1 : 0;
+                negXHeight = RimStates[RimIdentification.NegativeX] ? 1 : 0;
+                negZHeight = RimStates[RimIdentification.NegativeZ] ? 1 : 0;
+                posXHeight = RimStates[RimIdentification.PositiveX] ? 1 : 0;
+                posZHeight = RimStates[RimIdentification.PositiveZ] ? 1 : 0;
             }
 
 
@@ -335,32 +335,32 @@ public class DiggableDirtBin : MonoBehaviour, IDiggable {
             // InitialFill.
             Vector3[] basisVectors = {
                 new Vector3(-1, 0, -1),
-                new Vector3(-1, posXHeight, -1),
+                new Vector3(-1, negXHeight, -1),
                 new Vector3(-1, 0, 1),
-                new Vector3(-1, posXHeight, 1),
-                new Vector3(-1, posXHeight, -1),
-                new Vector3(-1, posXHeight, 1),
+                new Vector3(-1, negXHeight, 1),
+                new Vector3(-1, negXHeight, -1),
+                new Vector3(-1, negXHeight, 1),
 
                 new Vector3(1, 0, -1),
-                new Vector3(1, negXHeight, -1),
+                new Vector3(1, posXHeight, -1),
                 new Vector3(1, 0, 1),
-                new Vector3(1, negXHeight, 1),
-                new Vector3(1, negXHeight, -1),
-                new Vector3(1, negXHeight, 1),
+                new Vector3(1, posXHeight, 1),
+                new Vector3(1, posXHeight, -1),
+                new Vector3(1, posXHeight, 1),
 
                 new Vector3(-1, 0, -1),
-                new Vector3(-1, poxZHeight, -1),
+                new Vector3(-1, negZHeight, -1),
                 new Vector3(1, 0, -1),
-                new Vector3(1, poxZHeight, -1),
-                new Vector3(1, poxZHeight, -1),
-                new Vector3(-1, poxZHeight, -1),
+                new Vector3(1, negZHeight, -1),
+                new Vector3(1, negZHeight, -1),
+                new Vector3(-1, negZHeight, -1),
 
                 new Vector3(-1, 0, 1),
-                new Vector3(-1, negZHeight, 1),
+                new Vector3(-1, posZHeight, 1),
                 new Vector3(1, 0, 1),
-                new Vector3(1, negZHeight, 1),
-                new Vector3(1, negZHeight, 1),
-                new Vector3(-1, negZHeight, 1),
+                new Vector3(1, posZHeight, 1),
+                new Vector3(1, posZHeight, 1),
+                new Vector3(-1, posZHeight, 1),
 
                 new Vector3(-1, InitialFill, -1),
                 new Vector3(1, InitialFill, 1),
@@ -407,12 +407,12 @@ public class DiggableDirtBin : MonoBehaviour, IDiggable {
             index => (vertices[index] - positionInLocalSpace).sqrMagnitude < sqrRadiusInLocalSpace
         );
 
-        var effected = candidates.Select(index => vertices[index].y);
-        float average = effected.Sum() / effected.Count();
+        var affected = candidates.Select(index => vertices[index].y);
+        float average = affected.Sum() / affected.Count();
         // The bottom of the digging sphere, floored at 0. The dirt is lowered from its average
         // height down to this level; with no vertex in reach nothing is dug.
         float underBody = Mathf.Max(0, positionInLocalSpace.y - Mathf.Sqrt(sqrRadiusInLocalSpace));
-        float delta = effected.Any() ? average - underBody : 0;
+        float delta = affected.Any() ? average - underBody : 0;
 
         // Cylinder volume of the removed layer. Radius 0.1 and delta 0.2 give pi * 0.01 * 0.2,
         // about 0.0063.

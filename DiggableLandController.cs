@@ -66,9 +66,9 @@ public class DiggableLandController : MonoBehaviour, IDiggable
             }
         }
 
-        liveTransformations.RemoveWhere(transfomation =>
+        liveTransformations.RemoveWhere(transformation =>
         {
-            return transfomation.TimeElapsed > transfomation.Duration;
+            return transformation.TimeElapsed > transformation.Duration;
         });
 
         // Smooth the terrain based on angle of repose.
@@ -99,10 +99,10 @@ public class DiggableLandController : MonoBehaviour, IDiggable
             normal.z = delta1.x * delta2.y - delta1.y * delta2.x;
 
             // Rise/Run
-            var angleInRadians              = Mathf.Sqrt(normal.x * normal.x + normal.z * normal.z) / Mathf.Abs(normal.y);
+            var riseOverRun                 = Mathf.Sqrt(normal.x * normal.x + normal.z * normal.z) / Mathf.Abs(normal.y);
             // Cubing keeps the sign, so only slopes steeper than maxRise are eased; an excess of
             // 0.5 moves the vertices 12.5 percent toward their mean height.
-            var amountOfIdealToAdjustBy     = Mathf.Pow(angleInRadians - maxRise, 3.0f);
+            var amountOfIdealToAdjustBy     = Mathf.Pow(riseOverRun - maxRise, 3.0f);
             
             if(amountOfIdealToAdjustBy > 0)
             {

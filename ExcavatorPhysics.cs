@@ -116,18 +116,18 @@ public class ExcavatorPhysics : CarPhysics
 
 	void HandleExcavatorMove ()
 	{
-				float leftPower = 0;
-				float rightPower = 0;
+				float leftLeverAngle = 0;
+				float rightLeverAngle = 0;
 
 				leftForward = false;
 				rightForward = false;
 				leftBack = false;
 				rightBack = false;
 
-				// These values set the wheel torque. leftPower and rightPower only feed the lever
-				// animation, at ±12 degrees.
-				float rightPoweer = 0;
-				float leftPoweer = 0;
+				// These values set the wheel torque. leftLeverAngle and rightLeverAngle only feed
+				// the lever animation, at ±12 degrees.
+				float rightTrackPower = 0;
+				float leftTrackPower = 0;
 
 				// Broken tracks or an empty tank release both brakes and motors, so the vehicle
 				// rolls freely instead of being held.
@@ -149,14 +149,14 @@ public class ExcavatorPhysics : CarPhysics
 						if (cInput.GetAxis ("Horizontal") < 0) {
 								leftBack = true;
 								rightForward = true;
-								rightPoweer = 1;
-								leftPoweer = -1;
+								rightTrackPower = 1;
+								leftTrackPower = -1;
 						}
 						if (cInput.GetAxis ("Horizontal") > 0) {
 								rightBack = true;
 								leftForward = true;
-								rightPoweer = -1;
-								leftPoweer = 1;
+								rightTrackPower = -1;
+								leftTrackPower = 1;
 						}
 				}
 
@@ -164,31 +164,31 @@ public class ExcavatorPhysics : CarPhysics
 						if (cInput.GetAxis ("Horizontal") == 0) {
 								rightForward = true;
 								leftForward = true;
-								rightPoweer = (cInput.GetAxis ("Vertical"));
-								leftPoweer = (cInput.GetAxis ("Vertical"));
+								rightTrackPower = (cInput.GetAxis ("Vertical"));
+								leftTrackPower = (cInput.GetAxis ("Vertical"));
 						} else {
 								if (cInput.GetAxis ("Vertical") > 0) {
 										rightForward = true;
 										leftForward = true;
 										if (cInput.GetAxis ("Horizontal") < 0) {
-												rightPoweer = 1;
-												leftPoweer = 0.5f;
+												rightTrackPower = 1;
+												leftTrackPower = 0.5f;
 										}
 										if (cInput.GetAxis ("Horizontal") > 0) {
-												rightPoweer = 0.5f;
-												leftPoweer = 1;
+												rightTrackPower = 0.5f;
+												leftTrackPower = 1;
 										}
 								}
 								if (cInput.GetAxis ("Vertical") < 0) {
 										rightBack = true;
 										leftBack = true;
 										if (cInput.GetAxis ("Horizontal") < 0) {
-												rightPoweer = -1;
-												leftPoweer = -0.5f;
+												rightTrackPower = -1;
+												leftTrackPower = -0.5f;
 										}
 										if (cInput.GetAxis ("Horizontal") > 0) {
-												rightPoweer = -0.5f;
-												leftPoweer = -1;
+												rightTrackPower = -0.5f;
+												leftTrackPower = -1;
 										}
 								}
 						}
@@ -197,7 +197,7 @@ public class ExcavatorPhysics : CarPhysics
 				// Each active track direction applies the full wear and fuel cost. Two active
 				// tracks therefore charge both tracks and the fuel twice per frame.
 				if (leftForward) {
-						leftPower = 12;
+						leftLeverAngle = 12;
 						leftExcavatorTrackDamagePart.DamageOverTime (0.5f);
 						rightExcavatorTrackDamagePart.DamageOverTime (0.5f);
 						leftExcavatorTrackDamagePart.DamageRandom (34);
@@ -210,7 +210,7 @@ public class ExcavatorPhysics : CarPhysics
 						rightExcavatorTrackDamagePart.DamageRandom (34);
 						leftExcavatorTrackDamagePart.DamageOverTime (0.5f);
 						rightExcavatorTrackDamagePart.DamageOverTime (0.5f);
-						leftPower = -12;
+						leftLeverAngle = -12;
 				}
 				if (rightForward) {
 						fuelExcavator.DamageOverTime(1f);
@@ -218,7 +218,7 @@ public class ExcavatorPhysics : CarPhysics
 						rightExcavatorTrackDamagePart.DamageOverTime (0.5f);
 						leftExcavatorTrackDamagePart.DamageRandom (34);
 						rightExcavatorTrackDamagePart.DamageRandom (34);
-						rightPower = 12;
+						rightLeverAngle = 12;
 				}
 				if (rightBack) {
 						fuelExcavator.DamageOverTime(1f);
@@ -226,24 +226,24 @@ public class ExcavatorPhysics : CarPhysics
 						rightExcavatorTrackDamagePart.DamageOverTime (0.5f);
 						leftExcavatorTrackDamagePart.DamageRandom (34);
 						rightExcavatorTrackDamagePart.DamageRandom (34);
-						rightPower = -12;
+						rightLeverAngle = -12;
 				}
 
 				foreach (WheelCollider col in WColLeft) {
 						col.brakeTorque = 0;
 						// Torque equals direction times maxAccel times speedModifier. For example,
-						// leftPoweer 0.5, maxAccel 100 and speedModifier 1 give 50.
-						col.motorTorque = leftPoweer * maxAccel * speedModifier;
+						// leftTrackPower 0.5, maxAccel 100 and speedModifier 1 give 50.
+						col.motorTorque = leftTrackPower * maxAccel * speedModifier;
 				}
 				foreach (WheelCollider col in WColRight) {
 						col.brakeTorque = 0;
-						col.motorTorque = rightPoweer * maxAccel * speedModifier;
+						col.motorTorque = rightTrackPower * maxAccel * speedModifier;
 				}
 
 				// A track with no direction flag set is forced to zero torque, with its brake
 				// released.
 				if (!rightForward && !rightBack) {
-						rightPower = 0;
+						rightLeverAngle = 0;
 						foreach (WheelCollider col in WColRight) {
 								col.brakeTorque = 0;
 								col.motorTorque = 0;
@@ -251,7 +251,7 @@ public class ExcavatorPhysics : CarPhysics
 				}
 
 				if (!leftForward && !leftBack) {
-						leftPower = 0;
+						leftLeverAngle = 0;
 						foreach (WheelCollider col in WColLeft) {
 								col.brakeTorque = 0;
 								col.motorTorque = 0;
@@ -260,8 +260,8 @@ public class ExcavatorPhysics : CarPhysics
 
 				// The levers ease toward their target angle over about 0.5 s. rVel and lVel keep
 				// the damping velocity between frames.
-				curRR = Mathf.SmoothDamp (curRR, rightPower, ref rVel, 0.5f);
-				curLR = Mathf.SmoothDamp (curLR, leftPower, ref lVel, 0.5f);
+				curRR = Mathf.SmoothDamp (curRR, rightLeverAngle, ref rVel, 0.5f);
+				curLR = Mathf.SmoothDamp (curLR, leftLeverAngle, ref lVel, 0.5f);
 				excavatorRightLever.transform.localEulerAngles = new Vector3 (curRR, 0, 0);
 				excavatorLeftLever.transform.localEulerAngles = new Vector3 (curLR, 0, 0);
 		}

@@ -10,13 +10,13 @@ public class FreeplayListWindow : GuiWindow {
 		// shares the index of a locked one.
 		int i = 0;
 		int j = 0;
-		int lastL = 0;
+		int lastVerticalIndex = 0;
 		foreach (FreeplayContainer container in freeplayContainers) {
 			InteractiveGuiObject button = container.GetComponentInChildren<InteractiveGuiObject>();
 			
-			if (lastL != button.verticalIndex) {
+			if (lastVerticalIndex != button.verticalIndex) {
 				j = 0;
-				lastL = button.verticalIndex;
+				lastVerticalIndex = button.verticalIndex;
 			}
 			
 			button.horizontalIndex = j;

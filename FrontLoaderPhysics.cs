@@ -60,9 +60,9 @@ public class FrontLoaderPhysics : CarPhysics
 	public void StopOperations(){
 		engineParticles.emissionRate = 0;
 		
-		JointMotor shovelSpring = bulldozerPartFrontJoint.motor;
-		shovelSpring.targetVelocity = 0;
-		bulldozerPartFrontJoint.motor = shovelSpring;
+		JointMotor frontMotor = bulldozerPartFrontJoint.motor;
+		frontMotor.targetVelocity = 0;
+		bulldozerPartFrontJoint.motor = frontMotor;
 	}
 	
 	public override void Init ()

@@ -85,11 +85,11 @@ public class GuiController : MonoBehaviour {
 		guiInstance.noticeRedContainer.transform.localScale=new Vector3(0,0,0);
 	}
 	public static void ShowRepairBar(DamageCarPart part) {
-	 	var grp=GameObject.FindObjectOfType(typeof(GuiController)) as GuiController;
-		grp.repairProgressBarWindow.OnActivate();
+	 	var cont=GameObject.FindObjectOfType(typeof(GuiController)) as GuiController;
+		cont.repairProgressBarWindow.OnActivate();
 		// Each call keeps the bar up for another 2 seconds; Update hides it once that time passes.
-		grp.nextHideRepairBarTime=Time.time+2.0f;
-		grp.repairProgressBarWindow.part=part;
+		cont.nextHideRepairBarTime=Time.time+2.0f;
+		cont.repairProgressBarWindow.part=part;
 	}
 	public void OnResetVehicles() {
 		var list=GameObject.FindObjectsOfType(typeof(CarPhysics));

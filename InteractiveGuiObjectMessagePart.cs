@@ -9,19 +9,19 @@ public class InteractiveGuiObjectMessagePart : InteractiveGuiObjectMessage
 	public override void OnMouseEnter ()
 	{
 		// The parent must carry an UpgradePartContainer, or the lookups below throw.
-		UpgradePartContainer thisObject = gameObject.transform.parent.GetComponent<UpgradePartContainer>();
+		UpgradePartContainer partContainer = gameObject.transform.parent.GetComponent<UpgradePartContainer>();
 
 		DamageCarPart[] parts = FindObjectsOfType<DamageCarPart>();
 		foreach (DamageCarPart part in parts)
 		{			
-			if (part.partId == thisObject.partUpgradeAsset.partStringId)
+			if (part.partId == partContainer.partUpgradeAsset.partStringId)
 			{
 				part.ShopForUpgrade();
 
 				// Looked up again for each matching part; with no matching part the hint is never
 				// set.
 				UpgradeWindow upgradeWindow = FindObjectOfType<UpgradeWindow>();
-				upgradeWindow.SetHint(thisObject.partUpgradeAsset.upgradeHint.Text);
+				upgradeWindow.SetHint(partContainer.partUpgradeAsset.upgradeHint.Text);
 			}
 		}
 		
@@ -30,12 +30,12 @@ public class InteractiveGuiObjectMessagePart : InteractiveGuiObjectMessage
 
 	public override void OnMouseExit ()
 	{
-		UpgradePartContainer thisObject = gameObject.transform.parent.GetComponent<UpgradePartContainer>();
+		UpgradePartContainer partContainer = gameObject.transform.parent.GetComponent<UpgradePartContainer>();
 
 		DamageCarPart[] parts = FindObjectsOfType<DamageCarPart>();
 		foreach (DamageCarPart part in parts)
 		{			
-			if (part.partId == thisObject.partUpgradeAsset.partStringId)
+			if (part.partId == partContainer.partUpgradeAsset.partStringId)
 			{
 				part.HideForUpgrade();
 			}
@@ -48,12 +48,12 @@ public class InteractiveGuiObjectMessagePart : InteractiveGuiObjectMessage
 	{
 		// Hides the part preview before the base click sends the message, so the preview does not
 		// stay shown after the purchase.
-		UpgradePartContainer thisObject = gameObject.transform.parent.GetComponent<UpgradePartContainer>();
+		UpgradePartContainer partContainer = gameObject.transform.parent.GetComponent<UpgradePartContainer>();
 
 		DamageCarPart[] parts = FindObjectsOfType<DamageCarPart>();
 		foreach (DamageCarPart part in parts)
 		{			
-			if (part.partId == thisObject.partUpgradeAsset.partStringId)
+			if (part.partId == partContainer.partUpgradeAsset.partStringId)
 			{
 				part.HideForUpgrade();
 			}

@@ -19,11 +19,11 @@ public class LookAtRotation : MonoBehaviour
         float angle = 0;
         
         Vector3 playerPosition = transform.localPosition;
-        Vector3 caryPosition = target.transform.localPosition;
+        Vector3 targetPosition = target.transform.localPosition;
 
         // For example, a target straight below (dy=1, dz=0) gives atan2=90 degrees and an angle of
         // 90.
-        angle = 180 - Mathf.Atan2((playerPosition.y - caryPosition.y), (playerPosition.z - caryPosition.z)) * 180 / Mathf.PI;
+        angle = 180 - Mathf.Atan2((playerPosition.y - targetPosition.y), (playerPosition.z - targetPosition.z)) * 180 / Mathf.PI;
 
         transform.localEulerAngles = new Vector3(angle, 0, 0);
     }

@@ -13,8 +13,8 @@ public class SmashOnImpact : AbstractSliceHandler {
 		float otherMass = collision.rigidbody != null ? collision.rigidbody.mass : 0;
 		// Damage is impulseDamageRelation × mass × speed²: 2 kg at 3 m/s gives 18. Hits from
 		// colliders without a rigidbody do no damage.
-		float velocity = relative.sqrMagnitude*otherMass;
-		float damage = impulseDamageRelation*velocity;
+		float impact = relative.sqrMagnitude*otherMass;
+		float damage = impulseDamageRelation*impact;
 		Damage (damage);
 	}
 	

@@ -2,11 +2,11 @@ using UnityEngine;
 
 public class Testrope : MonoBehaviour
 {
-    private UltimateRope ropez;
+    private UltimateRope rope;
     // Start is called before the first frame update
     void Start()
     {
-        ropez = GetComponent<UltimateRope>();
+        rope = GetComponent<UltimateRope>();
     }
 
     // Update is called once per frame
@@ -16,12 +16,12 @@ public class Testrope : MonoBehaviour
         {
 
             // The 0.1 step is applied every frame, so rope speed follows the frame rate.
-            ropez.ExtendRope(UltimateRope.ERopeExtensionMode.LinearExtensionIncrement, 0.1f);
+            rope.ExtendRope(UltimateRope.ERopeExtensionMode.LinearExtensionIncrement, 0.1f);
         }
         // With both buttons held, +0.1 then -0.1 apply in the same frame.
         if (Input.GetMouseButton(1))
         {
-            ropez.ExtendRope(UltimateRope.ERopeExtensionMode.LinearExtensionIncrement, -0.1f);
+            rope.ExtendRope(UltimateRope.ERopeExtensionMode.LinearExtensionIncrement, -0.1f);
         }
     }
 }
