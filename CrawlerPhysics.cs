@@ -52,7 +52,7 @@ public class CrawlerPhysics : CarPhysics
 
     public GameObject excavatorDirt;
     /// <summary>
-    /// Private and never read in the code shown here.
+    /// Private and never read.
     /// </summary>
     private bool holeDropped = true;
     public ParticleSystem excavatorSandParticle;
